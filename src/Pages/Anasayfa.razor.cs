@@ -13,7 +13,6 @@ using System.IdentityModel.Tokens.Jwt;
 using CurrieTechnologies.Razor.SweetAlert2;
 using GardaNor.DAL.Dto.Requests;
 using Microsoft.Maui.ApplicationModel;
-using Gardanor.Mobile.Services.Services;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.Storage;
 

@@ -4,7 +4,6 @@ using GardaNor.DAL.Models;
 using GardaNor.DAL;
 using Gardanor.Mobile.Helpers;
 using Gardanor.Mobile.Services.IServices;
-using Gardanor.Mobile.Services.Services;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AspNetCore.Components;
 using System.IdentityModel.Tokens.Jwt;

@@ -10,8 +10,8 @@ using CurrieTechnologies.Razor.SweetAlert2;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Microsoft.Maui.Authentication;
 using Microsoft.Maui.Storage;
+using Syncfusion.Blazor.Inputs;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
 using System.Text;
@@ -107,8 +107,40 @@ namespace Gardanor.Mobile.Pages
 
                 builder.AddMarkupContent(35, "\r\n                            <hr class=\"text-white\">\r\n                            ");
 
+                if (ShowKampanyaBlock)
+                {
+                    builder.OpenRegion(57);
+                    builder.OpenElement(0, "div");
+                    builder.AddAttribute(1, "class", "mb-3 w-100 kampanya");
+                    builder.AddMarkupContent(2, "<span class=\"text-white\">Kampanya Kodu</span>");
+                    builder.OpenComponent<SfTextBox>(3);
+                    builder.AddAttribute(4, "Value", kampanyaDto.KampanyaKodu);
+                    builder.AddAttribute(5, "ValueChanged", EventCallback.Factory.Create<string>(this, value => kampanyaDto.KampanyaKodu = value));
+                    builder.AddAttribute(6, "Placeholder", "Varsa Kampanya Kodu");
+                    builder.CloseComponent();
+                    builder.OpenElement(7, "button");
+                    builder.AddAttribute(8, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, KampanyaKontrol));
+                    builder.AddAttribute(9, "type", "button");
+                    builder.AddAttribute(10, "class", "btn btn-sm btn-warning w-100 mt-1");
+                    builder.AddContent(11, "Kampanya Kodunu Uygula");
+                    builder.CloseElement();
+                    builder.CloseElement();
+                    builder.CloseRegion();
+                }
+
                 builder.OpenElement(36, "div");
                 builder.AddAttribute(37, "class", "mb-3 mt-2");
+                if (ToplamTutar == "Ücretsiz")
+                {
+                    builder.OpenElement(58, "button");
+                    builder.AddAttribute(59, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, UcretsizBaslat));
+                    builder.AddAttribute(60, "type", "button");
+                    builder.AddAttribute(61, "class", "btn btn-success d-block w-100");
+                    builder.AddContent(62, "ÜCRETSİZ BAŞLAT");
+                    builder.CloseElement();
+                }
+                else
+                {
                 builder.OpenElement(38, "button");
                 builder.AddAttribute(39, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OdemeAl));
                 builder.AddAttribute(40, "type", "submit");
@@ -120,6 +152,7 @@ namespace Gardanor.Mobile.Pages
                 builder.AddAttribute(46, "aria-hidden", "true");
                 builder.CloseElement();
                 builder.CloseElement();
+                }
                 builder.AddMarkupContent(47, "\r\n\r\n                                ");
                 builder.OpenElement(48, "button");
                 builder.AddAttribute(49, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OrderSubscriptionIptalEt));

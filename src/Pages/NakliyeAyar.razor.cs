@@ -145,7 +145,6 @@ using Syncfusion.Blazor.SplitButtons;
     using global::GardaNor.DAL.Models;
     using global::Gardanor.Mobile.Helpers;
     using global::Gardanor.Mobile.Services.IServices;
-    using global::Microsoft.AppCenter.Analytics;
     using global::Microsoft.AppCenter.Crashes;
     using global::Microsoft.AspNetCore.Components;
     using global::Microsoft.JSInterop;

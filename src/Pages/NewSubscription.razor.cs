@@ -1,5 +1,6 @@
 using CurrieTechnologies.Razor.SweetAlert2;
 using GardaNor.DAL;
+using DAL = GardaNor.DAL;
 using GardaNor.DAL.Dto.Requests;
 using GardaNor.DAL.Models;
 using Gardanor.Mobile.Services.IServices;

@@ -1,7 +1,6 @@
 using GardaNor.DAL.Dto;
 using GardaNor.DAL.Dto.Payment.PayTr;
 using GardaNor.DAL.Dto.Requests;
-using GardaNor.DAL.Enums;
 using GardaNor.DAL.Models;
 using Gardanor.Mobile.Helpers;
 using Gardanor.Mobile.Services.IServices;

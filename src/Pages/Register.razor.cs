@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.JSInterop;
 using Syncfusion.Blazor.Inputs;
-using Syncfusion.Licensing;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using System.Net.Sockets;

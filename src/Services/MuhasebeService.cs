@@ -1,7 +1,7 @@
 using Microsoft.Extensions.Logging;
 using GardaNor.DAL.Dto.Requests;
 using GardaNor.DAL.Models;
-using GardaNor.DAL.SD;
+using static GardaNor.DAL.SD;
 using GardaNor.Mobile.Services;
 using Gardanor.Mobile.Services.IServices;
 using System;

@@ -1,6 +1,6 @@
 using Gardanor.Mobile.Services.IServices;
 using GardaNor.DAL.Dto.Payment.PayTr;
-using GardaNor.DAL.SD;
+using GardaNor.DAL;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using GardaNor.DAL.Dto.Requests;
 using GardaNor.DAL.Models;
-using GardaNor.DAL.SD;
+using static GardaNor.DAL.SD;
 using GardaNor.Mobile.Services;
 using Gardanor.Mobile.Services.IServices;
 using System;

@@ -1,0 +1,7 @@
+namespace GardaNor.DAL.Dto.Requests;
+
+public class OrderSubscriptionDto
+{
+    public int OrderId { get; set; }
+    public int SubscriptionId { get; set; }
+}

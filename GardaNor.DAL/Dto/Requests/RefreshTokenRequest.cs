@@ -1,0 +1,7 @@
+namespace GardaNor.DAL.Dto.Requests;
+
+public class RefreshTokenRequest
+{
+    public string Token { get; set; }
+    public string RefreshToken { get; set; }
+}
