@@ -80,7 +80,6 @@ using Syncfusion.Blazor.Inputs;
 #nullable disable
 #nullable restore
 #line 11 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Syncfusion.Blazor.Notifications;
 
 #line default
 #line hidden
@@ -108,7 +107,6 @@ using CurrieTechnologies.Razor.SweetAlert2;
 #nullable disable
 #nullable restore
 #line 15 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Syncfusion.Blazor.Popups;
 
 #line default
 #line hidden
@@ -136,7 +134,6 @@ using Syncfusion.Blazor.Navigations;
 #nullable disable
 #nullable restore
 #line 19 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Syncfusion.Blazor.SplitButtons;
 
 #line default
 #line hidden

@@ -30,7 +30,6 @@ namespace Syncfusion.Blazor.DropDowns
         [Parameter] public TValue? Value { get; set; }
         [Parameter] public EventCallback<TValue> ValueChanged { get; set; }
         [Parameter] public Expression<Func<TValue>>? ValueExpression { get; set; }
-        [Parameter] public bool Enabled { get; set; } = true;
 
         /// <summary>Any other attribute (class, id, style...) is put on the outer div.</summary>
         [Parameter(CaptureUnmatchedValues = true)]
@@ -71,7 +70,6 @@ namespace Syncfusion.Blazor.DropDowns
                     builder.AddAttribute(13, "type", "checkbox");
                     builder.AddAttribute(14, "value", key);
                     builder.AddAttribute(15, "checked", selected.Contains(key));
-                    builder.AddAttribute(16, "disabled", !Enabled);
                     builder.AddAttribute(17, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => ToggleAsync(key, e)));
                     builder.CloseElement();
                     builder.AddContent(18, " " + key);

@@ -4,7 +4,7 @@
 // other character is a literal. Value holds only the characters typed into the '0' places, e.g.
 // mask "\\0 (000) 000-00-00" with "5321234567", "(532) 123 45 67" or "0 (532) 123-45-67" typed
 // gives Value "5321234567". The input shows Value laid into the mask (up to the last filled place).
-//   DOM "input"  -> OnInput(ChangeEventArgs), then the app's own oninput.
+//   DOM "input"  -> the app's own oninput, if it passed one.
 //   DOM "change" -> Value parsed from the text, ValueChanged(value), EditForm field notified,
 //                   then the app's own onchange (passed as an unmatched attribute).
 using System.Linq.Expressions;
@@ -22,7 +22,6 @@ namespace Syncfusion.Blazor.Inputs
         [Parameter] public string? Value { get; set; }
         [Parameter] public EventCallback<string> ValueChanged { get; set; }
         [Parameter] public Expression<Func<string>>? ValueExpression { get; set; }
-        [Parameter] public EventCallback<ChangeEventArgs> OnInput { get; set; }
         [Parameter] public bool Enabled { get; set; } = true;
 
         /// <summary>Placeholder text; when not given the empty mask (with '_' for each digit) is shown.</summary>
@@ -56,7 +55,6 @@ namespace Syncfusion.Blazor.Inputs
         private async Task HandleInputAsync(ChangeEventArgs e)
         {
             StandIn.Without(HtmlAttributes, "oninput", out var appHandler);
-            await OnInput.InvokeAsync(e);
             await StandIn.InvokeHandlerAsync(appHandler, e);
         }
 

@@ -4,12 +4,10 @@
 // value in the SliderTooltip's Format (when IsVisible), and a <div class="sf-slider-ticks"> with
 // one <span> per SliderTicks.LargeStep (when ticks are given and Placement is not None).
 //   DOM "input"  -> only the shown tooltip value follows the thumb.
-//   DOM "change" -> Value set, ValueChanged(value converted to TValue), EditForm field notified.
+//   DOM "change" -> Value set, ValueChanged(value converted to TValue).
 // SliderTooltip and SliderTicks register with the slider through a CascadingValue.
 using System.Globalization;
-using System.Linq.Expressions;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 
 namespace Syncfusion.Blazor.Inputs
@@ -49,19 +47,15 @@ namespace Syncfusion.Blazor.Inputs
         [Parameter] public string? ID { get; set; }
         [Parameter] public TValue? Value { get; set; }
         [Parameter] public EventCallback<TValue> ValueChanged { get; set; }
-        [Parameter] public Expression<Func<TValue>>? ValueExpression { get; set; }
         [Parameter] public double Min { get; set; }
         [Parameter] public double Max { get; set; } = 100;
         [Parameter] public double Step { get; set; } = 1;
-        [Parameter] public bool Enabled { get; set; } = true;
 
         /// <summary>SliderTooltip / SliderTicks.</summary>
         [Parameter] public RenderFragment? ChildContent { get; set; }
 
         [Parameter(CaptureUnmatchedValues = true)]
         public IReadOnlyDictionary<string, object>? HtmlAttributes { get; set; }
-
-        [CascadingParameter] private EditContext? EditContext { get; set; }
 
         // Called by the child settings only when their values changed, so no render loop.
         void ISliderHost.SetTooltip(SliderTooltip tooltip)
@@ -98,7 +92,6 @@ namespace Syncfusion.Blazor.Inputs
             builder.AddAttribute(10, "min", StandIn.ToKey(Min));
             builder.AddAttribute(11, "max", StandIn.ToKey(Max));
             builder.AddAttribute(12, "step", StandIn.ToKey(Step));
-            builder.AddAttribute(13, "disabled", !Enabled);
             builder.AddMultipleAttributes(14, HtmlAttributes!);
             builder.AddAttribute(15, "value", StandIn.ToKey(StandIn.ConvertTo<double>(Value)));
             builder.AddAttribute(16, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleInput));
@@ -147,7 +140,6 @@ namespace Syncfusion.Blazor.Inputs
             var value = StandIn.ConvertTo<TValue>(number.Value);
             Value = value;
             await ValueChanged.InvokeAsync(value!);
-            StandIn.NotifyFieldChanged(EditContext, ValueExpression);
         }
     }
 
