@@ -59,7 +59,7 @@ public static class MagazaEndpoints
             m.GoruntulenmeSay = 0;
             store.Magazalar.Add(m);
         }
-        bool wasOn = m.IsTasimaAktif == true;
+        bool wasActive = ApiStore.IsRouteActive(m);
         bool routeChanged = !ApiStore.TrEquals(m.KalkisSehir, kalkis) || !ApiStore.TrEquals(m.VarisSehir, varis)
                             || !ApiStore.SplitCities(m.AraSehirler).SequenceEqual(ara);
 
@@ -71,8 +71,9 @@ public static class MagazaEndpoints
         }
         if (on)
         {
-            // Turning transport on (or posting a new route, or one without an activation time) starts the 48 h now.
-            if (!wasOn || routeChanged || dto.TasimaAktivasyonTarih == null || m.TasimaAktivasyonTarih == null)
+            // Turning transport on, posting a new route, or saving again after the 48 h ran out starts the 48 h now;
+            // saving the store with its active route unchanged (e.g. from /mystore) keeps the activation time.
+            if (!wasActive || routeChanged || dto.TasimaAktivasyonTarih == null)
             {
                 m.TasimaAktivasyonTarih = ApiStore.NowTr;
             }

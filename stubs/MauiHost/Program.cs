@@ -31,18 +31,19 @@ public class Program
             builder.WebHost.UseUrls(DefaultUrl);
         }
 
-        ApplySettings(builder.Configuration);
-
         builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 
         // The app's own service registration (IHttpClientFactory, the app services, SweetAlert2).
         Gardanor.Mobile.MauiProgram.RegisterServices(builder.Services);
 
         // The API redirect: every IHttpClientFactory client sends the API hosts to the API stand-in.
-        var apiBase = new Uri(Setting(builder.Configuration, "ApiBaseAddress", DefaultApiBaseAddress));
-        builder.Services.ConfigureHttpClientDefaults(http => http.AddHttpMessageHandler(() => new ApiRedirectHandler(apiBase)));
+        // (Configuration is read from the built host, so a WebApplicationFactory's configuration applies too.)
+        builder.Services.ConfigureHttpClientDefaults(http => http.AddHttpMessageHandler(services =>
+            new ApiRedirectHandler(new Uri(Setting(services.GetRequiredService<IConfiguration>(), "ApiBaseAddress", DefaultApiBaseAddress)))));
 
         var app = builder.Build();
+
+        ApplySettings(app.Configuration);
 
         app.UseAntiforgery();
         app.MapStaticAssets();
