@@ -1,4 +1,5 @@
 using Bunit;
+using Xunit;
 using CurrieTechnologies.Razor.SweetAlert2;
 using GardaNor.DAL;
 using GardaNor.DAL.Models;
