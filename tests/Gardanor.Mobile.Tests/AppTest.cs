@@ -2,6 +2,7 @@ using Bunit;
 using Xunit;
 using CurrieTechnologies.Razor.SweetAlert2;
 using GardaNor.DAL;
+using GardaNor.DAL.Dto.Requests;
 using GardaNor.DAL.Models;
 using GardaNor.Mobile.Services;
 using GardaNor.MauiHost;
@@ -45,6 +46,20 @@ public abstract class AppTest : BunitContext
         Services.ConfigureHttpClientDefaults(http => http
             .ConfigurePrimaryHttpMessageHandler(() => Api.Server.CreateHandler())
             .AddHttpMessageHandler(() => new ApiRedirectHandler(new Uri("http://localhost"))));
+    }
+
+    /// <summary>Signs a seeded or registered number in through the app's own identity service.</summary>
+    protected UserData SignIn(string gsm)
+    {
+        var identity = Services.GetRequiredService<Gardanor.Mobile.Services.IServices.IIdentityService>();
+        Assert.True(identity.LoginStep1(new LoginDto { UserName = gsm }).Result.Success);
+        string code;
+        lock (Store.Gate)
+        {
+            code = Store.SmsCodes[gsm];
+        }
+        Assert.True(identity.RegisterLoginStep2(new LoginDto { UserName = gsm, Code = code }).Result.Success);
+        return SD.UserData;
     }
 
     protected GardaNor.Api.ApiStore Store => Api.Services.GetRequiredService<GardaNor.Api.ApiStore>();
