@@ -1031,6 +1031,7 @@ namespace Gardanor.Mobile.Pages
                 // render therefore shows the billing form even if the server refused.
                 Cari.IsProfilCari = true;
                 Cari.IsCariHizmetAktif = true;
+                isChecked = true;
                 var resp =  await _MuhasebeService.UpdateCari<ResponseDto>(Cari, userData.AccessToken);
                 if(resp.IsSuccess)
                 {
