@@ -62,6 +62,16 @@ public abstract class AppTest : BunitContext
         return SD.UserData;
     }
 
+    /// <summary>What the phone stand-in writes (the dialer, the launcher) while act runs.</summary>
+    protected static string Phone(Action act)
+    {
+        var console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try { act(); } finally { Console.SetOut(console); }
+        return output.ToString();
+    }
+
     protected GardaNor.Api.ApiStore Store => Api.Services.GetRequiredService<GardaNor.Api.ApiStore>();
 
     protected string CurrentUri => Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>().Uri;

@@ -101,15 +101,7 @@ public class AccountJobTests : AccountTest
         buyer.WaitForAssertion(() => Assert.Contains("Hizmet Veren Hesabını Etkinleştir", buyer.Markup), Wait);
         Assert.DoesNotContain("Kaydol", buyer.Markup);
 
-        var console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            buyer.FindAll("p.specialParagraph").Single(p => p.TextContent == "Bize Ulaşın").Click();
-            buyer.WaitForAssertion(() => Assert.Contains("PhoneDialer.Open +905550000000", output.ToString()), Wait);
-        }
-        finally { Console.SetOut(console); }
+        Assert.Contains("PhoneDialer.Open +905550000000", Phone(() => buyer.FindAll("p.specialParagraph").Single(p => p.TextContent == "Bize Ulaşın").Click()));
     }
 
     [Fact]

@@ -20,15 +20,6 @@ public class SearchJobTests : AppTest
     private static string[] Cards(IRenderedComponent<Pages.SaticiListele> cut) =>
         cut.Find(".loading-overlay").GetAttribute("style")!.Contains("none") ? cut.FindAll("div.row.mb-3 label.form-label[style*='font-size: 10px; font-weight: bold; margin']").Select(l => l.TextContent).ToArray() : [];
 
-    internal static string Phone(Action act)
-    {
-        var old = Console.Out;
-        var sw = new StringWriter();
-        Console.SetOut(sw);
-        try { act(); } finally { Console.SetOut(old); }
-        return sw.ToString();
-    }
-
     [Fact]
     public void J07_NearbySellersNearestFirst_SliderResearches_CallAndWhatsApp()
     {
@@ -142,7 +133,7 @@ public class ProfileJobTests : AppTest
         cut.Find(".x-button").Click();
         Assert.Contains("none", cut.Find(".map-overlay").GetAttribute("style"));
 
-        Assert.Contains("PhoneDialer.Open +905321000001", SearchJobTests.Phone(() => cut.Find("button.btn-primary").Click()));
+        Assert.Contains("PhoneDialer.Open +905321000001", Phone(() => cut.Find("button.btn-primary").Click()));
 
         var carrier = Render<Pages.ProfilGoruntule>(p => p.Add(x => x.UserId, U + "5"));
         carrier.WaitForAssertion(() => carrier.FindAll("button").First(b => b.TextContent == "Nakliye").Click(), Wait);
