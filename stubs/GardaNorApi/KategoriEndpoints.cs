@@ -66,10 +66,11 @@ public static class KategoriEndpoints
         return Answer.Ok(null, "Hizmet kaldırıldı.");
     }
 
-    /// <summary>Sellers that can be listed under the category: service switch on, offering one of its subcategories,
-    /// with a paid subscription for it that has not ended.</summary>
+    /// <summary>Sellers that can be listed under the category: with a store, service switch on, offering one of its
+    /// subcategories, with a paid subscription for it that has not ended.</summary>
     private static IEnumerable<StoredUser> SaticilarOf(ApiStore store, int kategoriId) =>
         store.Users.Where(u => u.IsActive
+                               && store.MagazaOf(u.Id) != null
                                && u.Cari != null && u.Cari.IsCariHizmetAktif
                                && store.OffersKategori(u.Id, kategoriId)
                                && store.HasPaidSubscription(u.Id, kategoriId));

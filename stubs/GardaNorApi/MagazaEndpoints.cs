@@ -63,12 +63,8 @@ public static class MagazaEndpoints
         bool routeChanged = !ApiStore.TrEquals(m.KalkisSehir, kalkis) || !ApiStore.TrEquals(m.VarisSehir, varis)
                             || !ApiStore.SplitCities(m.AraSehirler).SequenceEqual(ara);
 
+        // The location is left as it is: it has its own call (muhasebe/Cari/MagazasLokasyonGuncelle).
         m.MagazaAciklama = dto.MagazaAciklama ?? m.MagazaAciklama ?? "";
-        if (dto.Latitude != null && dto.Longitude != null)
-        {
-            m.Latitude = dto.Latitude;
-            m.Longitude = dto.Longitude;
-        }
         if (on)
         {
             // Turning transport on, posting a new route, or saving again after the 48 h ran out starts the 48 h now;

@@ -269,6 +269,8 @@ public static class MuhasebeEndpoints
         // Used: on any order of the user that was not cancelled.
         if (store.Orders.Any(o => o.UserId == userId && !o.IsIptal && o.KampanyaId == k.Id)) return Answer.Fail("Kampanya kodu daha önce kullanılmış.");
         open.KampanyaId = k.Id;
+        // The order's Tutar is what is still due.
+        open.Tutar = Math.Max(0m, open.Tutar - k.IndirimTutar);
         return Answer.Ok(new Kampanya { Id = k.Id, KampanyaKodu = k.KampanyaKodu, IndirimTutar = k.IndirimTutar }, "Kampanya uygulandı.");
     }
 
@@ -281,7 +283,7 @@ public static class MuhasebeEndpoints
         if (o.IsIptal) return Answer.Fail("Sipariş iptal edilmiş.");
         var k = o.KampanyaId == null ? null : store.Kampanyalar.FirstOrDefault(x => x.Id == o.KampanyaId);
         if (k == null) return Answer.Fail("Siparişe uygulanmış kampanya yok.");
-        if (k.IndirimTutar < o.Tutar) return Answer.Fail("Kampanya sipariş tutarını karşılamıyor; kalan tutar ödenmelidir.");
+        if (o.Tutar > 0) return Answer.Fail("Kampanya sipariş tutarını karşılamıyor; kalan tutar ödenmelidir.");
         var subs = store.OrderSubscriptions.TryGetValue(o.Id, out var ids)
             ? store.Subscriptions.Where(s => ids.Contains(s.Id)).ToList()
             : new List<Subscription>();

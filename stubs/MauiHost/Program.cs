@@ -4,6 +4,8 @@
 // (MauiProgram.RegisterServices) is used. In place of the phone's network: every IHttpClientFactory client
 // sends the API hosts to the API stand-in (ApiRedirectHandler), and SD's PayTR and picture addresses and
 // BaseService.ApiKey come from configuration (appsettings.json, environment variables, command line).
+// As on the phone, the app runs in Turkish (tr-TR).
+using System.Globalization;
 using GardaNor.DAL;
 using GardaNor.Mobile.Services;
 using Microsoft.AspNetCore.Http.HttpResults;
@@ -21,6 +23,7 @@ public class Program
 
     public static void Main(string[] args)
     {
+        UsePhoneCulture();
         var builder = WebApplication.CreateBuilder(args);
 
         // Serve the referenced projects' static web assets (the app's wwwroot at "/", the stand-ins' _content/...)
@@ -56,6 +59,14 @@ public class Program
         app.MapFallback(() => new RazorComponentResult<App>());
 
         app.Run();
+    }
+
+    /// <summary>The phone's culture, Turkish: for every thread (default thread culture and UI culture) and this one.</summary>
+    public static void UsePhoneCulture()
+    {
+        var tr = CultureInfo.GetCultureInfo("tr-TR");
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = tr;
+        CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = tr;
     }
 
     /// <summary>Sets SD's PayTR and picture addresses and BaseService.ApiKey from configuration.</summary>

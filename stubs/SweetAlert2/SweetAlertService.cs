@@ -22,8 +22,8 @@ namespace CurrieTechnologies.Razor.SweetAlert2
         }
 
         /// <summary>
-        /// Shows the dialog. A toast resolves at once (it closes by itself in the page); a dialog
-        /// resolves when closed: Value "true" when confirmed, empty when cancelled or dismissed.
+        /// Shows the dialog or toast and resolves when it is closed: Value "true" when confirmed, empty
+        /// when cancelled or dismissed. A toast (no timer) stays until its confirm button is clicked.
         /// Never returns null: without an interactive JS runtime the result has an empty Value.
         /// </summary>
         public async Task<SweetAlertResult> FireAsync(SweetAlertOptions settings)

@@ -33,6 +33,7 @@ public abstract class AppTest : BunitContext
         Environment.SetEnvironmentVariable("GARDANOR_PHOTO", null);
         GardaNor.PayTr.PayTrGateway.Reset();
 
+        Program.UsePhoneCulture();
         Program.ApplySettings(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
         {
             ["PaytrPostUrl"] = PayTrServer.Address + "odeme",
@@ -62,13 +63,13 @@ public abstract class AppTest : BunitContext
         return SD.UserData;
     }
 
-    /// <summary>What the phone stand-in writes (the dialer, the launcher) while act runs.</summary>
-    protected static string Phone(Action act)
+    /// <summary>What the phone stand-in writes (the dialer, the launcher) while act and the handlers it awaits run.</summary>
+    protected static string Phone(Func<Task> act)
     {
         var console = Console.Out;
         var output = new StringWriter();
         Console.SetOut(output);
-        try { act(); } finally { Console.SetOut(console); }
+        try { act().GetAwaiter().GetResult(); } finally { Console.SetOut(console); }
         return output.ToString();
     }
 

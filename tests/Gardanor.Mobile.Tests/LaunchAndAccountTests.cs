@@ -101,7 +101,7 @@ public class AccountJobTests : AccountTest
         buyer.WaitForAssertion(() => Assert.Contains("Hizmet Veren Hesabını Etkinleştir", buyer.Markup), Wait);
         Assert.DoesNotContain("Kaydol", buyer.Markup);
 
-        Assert.Contains("PhoneDialer.Open +905550000000", Phone(() => buyer.FindAll("p.specialParagraph").Single(p => p.TextContent == "Bize Ulaşın").Click()));
+        Assert.Contains("PhoneDialer.Open +905550000000", Phone(() => buyer.InvokeAsync(() => buyer.FindAll("p.specialParagraph").Single(p => p.TextContent == "Bize Ulaşın").ClickAsync(new()))));
     }
 
     [Fact]
@@ -133,8 +133,8 @@ public class AccountJobTests : AccountTest
         var cut = Render<Register>();
         cut.Find("input[data-mask]").Change("0 (544) 999-88-77");
         var names = cut.FindAll("input[data-sf-standin='SfTextBox']");
-        names[0].Change("Ali");
-        names[1].Change("Veli");
+        names[0].Input("selin");
+        names[1].Input("yıldız");
         cut.Find("#kckkChkbx").Change(true);
         cut.Find("form").Submit();
 
@@ -148,6 +148,7 @@ public class AccountJobTests : AccountTest
         var u = User("5449998877");
         Assert.Equal("Alici", u.Role);
         Assert.Equal(41.0082, u.Lat);
+        lock (Store.Gate) Assert.Equal(("SELİN", "YILDIZ"), (Store.FindUserByGsm("5449998877")!.Ad, Store.FindUserByGsm("5449998877")!.Soyad));
         var stored = Stored()!;
         Assert.Equal(("Alici", u.Id, "5449998877"), (stored.Role, stored.UserId, stored.UserName));
     }
@@ -189,8 +190,8 @@ public class AccountRuleTests : AccountTest
     {
         var cut = Render<Register>();
         var names = cut.FindAll("input[data-sf-standin='SfTextBox']");
-        names[0].Change("Ali");
-        names[1].Change("Veli");
+        names[0].Input("selin");
+        names[1].Input("yıldız");
         foreach (var gsm in new[] { "0 (444) 999-88-77", "0 (544) 999-88" })
         {
             cut.Find("input[data-mask]").Change(gsm);

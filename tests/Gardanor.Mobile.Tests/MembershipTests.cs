@@ -67,7 +67,7 @@ public class MembershipJobTests : MembershipTest
             }
         }, Wait);
 
-        cut.Find("a.btn-warning").Click();
+        cut.InvokeAsync(() => cut.Find("a.btn-warning").ClickAsync(new())).Wait();
         Assert.EndsWith("/MySubscriptions", CurrentUri);
     }
 
@@ -92,7 +92,7 @@ public class MembershipJobTests : MembershipTest
         var empty = Render<MySubscriptions>();
         empty.WaitForAssertion(() => Assert.Contains("3 Kategoride", empty.Find("div.bg-warning").TextContent), Wait);
         Assert.Contains("Henüz bir üyeliğiniz bulunmuyor", empty.Find("p.text-white").TextContent);
-        empty.Find("p.text-white a").Click();
+        empty.InvokeAsync(() => empty.Find("p.text-white a").ClickAsync(new())).Wait();
         Assert.EndsWith("/NewSubscription", CurrentUri);
     }
 
@@ -107,8 +107,8 @@ public class MembershipJobTests : MembershipTest
         Assert.Contains("Seçim Yapılmadı", cut.Markup);
 
         cut.Find("select").Change("1");
-        Loaded(cut, "450.00 ₺");
-        Assert.Equal("150.00 ₺ / Aylık", cut.Find("button.btn-info").TextContent);
+        Loaded(cut, "450,00 ₺");
+        Assert.Equal("150,00 ₺ / Aylık", cut.Find("button.btn-info").TextContent);
         cut.Find("a.btn-success").Click();
         cut.WaitForAssertion(() => Assert.EndsWith("/IFrameOdemeSayfasi", CurrentUri), Wait);
 
@@ -122,7 +122,7 @@ public class MembershipJobTests : MembershipTest
         }
         Assert.Equal(order.Id.ToString(), SecureStorage.Default.GetAsync("OrderId").Result);
         var basket = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(SecureStorage.Default.GetAsync("UserBasket").Result!));
-        Assert.Equal("[[\"Nakliye - Aylık\",\"150.00\",1],[\"Kurye ve Kargo - Aylık\",\"150.00\",1],[\"Temizlik - Aylık\",\"150.00\",1]]", basket);
+        Assert.Equal("[[\"Nakliye - Aylık\",\"150,00\",1],[\"Kurye ve Kargo - Aylık\",\"150,00\",1],[\"Temizlik - Aylık\",\"150,00\",1]]", basket);
 
         // an open order goes straight to payment
         Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>().NavigateTo("/NewSubscription");
@@ -139,7 +139,7 @@ public class MembershipJobTests : MembershipTest
     {
         StartOrder(Sahin);
         var cut = Render<IFrameOdemeSayfasi>();
-        Loaded(cut, "450.00 ₺");
+        Loaded(cut, "450,00 ₺");
 
         cut.Find("button.btn-primary").Click();
         cut.WaitForAssertion(() => Assert.Contains("Banka Bağlantı Başarısız !", Titles()), Wait);
@@ -165,7 +165,7 @@ public class MembershipJobTests : MembershipTest
         PayTrGateway.AnswerPaid(true);
         StartOrder(Sahin);
         var cut = Render<IFrameOdemeSayfasi>();
-        Loaded(cut, "450.00 ₺");
+        Loaded(cut, "450,00 ₺");
         cut.Find("button.btn-primary").Click();
         cut.WaitForAssertion(() => Assert.Equal("https://www.paytr.com/odeme/guvenli/" + PayTrGateway.LastCall!.Token,
             cut.Find("#paytriframe").GetAttribute("src")), Wait);
@@ -176,7 +176,7 @@ public class MembershipJobTests : MembershipTest
     {
         StartOrder(Sahin);
         var cut = Render<OdemeSayfasi>();
-        Loaded(cut, "450.00 ₺");
+        Loaded(cut, "450,00 ₺");
         await cut.FindAll("input")[0].ChangeAsync("4111 1111 1111 1111");
         await cut.FindAll("input")[1].ChangeAsync("ALI VELI");
         await cut.FindAll("input")[2].ChangeAsync("12");
@@ -207,7 +207,7 @@ public class MembershipJobTests : MembershipTest
         var cut = Render<MyOrders>();
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll("div.siparis")), Wait);
         Assert.Equal(order.Tarih.ToString("dd.MM.yyyy HH:mm"), cut.Find("div.siparis span").TextContent);
-        Assert.Equal("450.00 ₺", cut.Find("div.siparis strong").TextContent);
+        Assert.Equal("450,00 ₺", cut.Find("div.siparis strong").TextContent);
         Assert.Equal("Ödeme Bekliyor", cut.Find("span.durum").TextContent);
     }
 }
@@ -240,7 +240,7 @@ public class MembershipRuleTests : MembershipTest
     {
         StartOrder(Sahin);
         var cut = Render<IFrameOdemeSayfasi>();
-        Loaded(cut, "450.00 ₺");
+        Loaded(cut, "450,00 ₺");
         cut.Find("div.kampanya button").Click();
         cut.WaitForAssertion(() => Assert.Equal("Varsa Kampanya Kodu Girin", Alerts().Last()), Wait);
         cut.Find("div.kampanya input").Change("ESKIKOD");
@@ -249,15 +249,18 @@ public class MembershipRuleTests : MembershipTest
 
         cut.Find("div.kampanya input").Change("HOSGELDIN50");
         cut.Find("div.kampanya button").Click();
-        cut.WaitForAssertion(() => Assert.Equal("400.00 ₺", cut.Find("button.btn-warning").TextContent), Wait);
+        cut.WaitForAssertion(() => Assert.Equal("400,00 ₺", cut.Find("button.btn-warning").TextContent), Wait);
         Assert.Empty(cut.FindAll("div.kampanya"));
         Assert.DoesNotContain("ÜCRETSİZ BAŞLAT", cut.Markup);
+        var reopened = Render<IFrameOdemeSayfasi>();
+        Loaded(reopened, "400,00 ₺");
+        Assert.Empty(reopened.FindAll("div.kampanya"));
         cut.Find("button.btn-outline-danger").Click();
         cut.WaitForAssertion(() => Assert.EndsWith("/NewSubscription", CurrentUri), Wait);
 
         StartOrder(Sahin);
         var free = Render<IFrameOdemeSayfasi>();
-        Loaded(free, "450.00 ₺");
+        Loaded(free, "450,00 ₺");
         free.Find("div.kampanya input").Change("GARDANOR100");
         free.Find("div.kampanya button").Click();
         free.WaitForAssertion(() => Assert.Equal("Ücretsiz ₺", free.Find("button.btn-warning").TextContent), Wait);
@@ -275,13 +278,18 @@ public class MembershipRuleTests : MembershipTest
     }
 
     [Fact]
-    public async Task OdemeSayfasi_rejects_wrong_month_and_year()
+    public async Task OdemeSayfasi_rejects_empty_fields_and_wrong_month_and_year()
     {
         StartOrder(Sahin);
         var cut = Render<OdemeSayfasi>();
-        Loaded(cut, "450.00 ₺");
-        cut.Find("form").Submit();
-        cut.WaitForAssertion(() => Assert.Equal("Hatalı Yıl Girdiniz. Kontrol Edin.", Alerts().Single()), Wait);
+        Loaded(cut, "450,00 ₺");
+        await cut.Find("form").SubmitAsync();
+        Assert.Equal(new[] { "Kart Numarası Giriniz.", "Kart Sahibini Giriniz.", "Son Kullanma Ayını Giriniz.", "Son Kullanma Yılını Giriniz.", "CVV Giriniz." },
+            cut.FindAll("form div.text-danger").Select(m => m.TextContent));
+        Assert.Empty(Alerts());
+        await cut.FindAll("input")[0].ChangeAsync("4111 1111 1111 1111");
+        await cut.FindAll("input")[1].ChangeAsync("ALI VELI");
+        await cut.FindAll("input")[4].ChangeAsync("123");
         int year = DateTime.UtcNow.Year;
         foreach (var (month, ok) in new[] { ("13", false), ("00", false), ("12", true) })
         {
@@ -291,13 +299,17 @@ public class MembershipRuleTests : MembershipTest
             Assert.Equal(ok ? "12" : "", cut.FindAll("input")[2].GetAttribute("value") ?? "");
         }
         Assert.Equal(2, Alerts().Count(t => t == "Hatalı Ay Girdiniz. Kontrol Edin."));
-        foreach (var (y, ok) in new[] { (year - 1, false), (year + 11, false), (year + 10, true), (year, true) })
+        foreach (var (y, ok) in new[] { (year + 11, false), (year + 10, true), (year, true), (year - 1, false) })
         {
             int before = Alerts().Count;
             await cut.FindAll("input")[3].ChangeAsync(y.ToString());
             Assert.Equal(ok ? before : before + 1, Alerts().Count);
         }
-        Assert.Equal(3, Alerts().Count(t => t == "Hatalı Yıl Girdiniz. Kontrol Edin."));
+        Assert.Equal(2, Alerts().Count(t => t == "Hatalı Yıl Girdiniz. Kontrol Edin."));
+
+        await cut.Find("form").SubmitAsync();
+        Assert.Equal("Son Kullanma Yılını Giriniz.", cut.Find("form div.text-danger").TextContent);
+        Assert.Single(cut.FindAll("form div.text-danger"));
         Assert.Null(PayTrGateway.LastCall);
     }
 }

@@ -32,10 +32,10 @@ public class SearchJobTests : AppTest
         cut.Find("input[type=range]").Change("5");
         cut.WaitForAssertion(() => Assert.Equal(new[] { "YILMAZ TADİLAT" }, Cards(cut)), Wait);
 
-        var output = Phone(() =>
+        var output = Phone(async () =>
         {
-            cut.InvokeAsync(() => cut.Find("button.btn-call").Click()).Wait();
-            cut.InvokeAsync(() => cut.Find("a:has(img[src*=Whatsapp])").Click()).Wait();
+            await cut.InvokeAsync(() => cut.Find("button.btn-call").ClickAsync(new()));
+            await cut.InvokeAsync(() => cut.Find("a:has(img[src*=Whatsapp])").ClickAsync(new()));
         });
         Assert.Contains("PhoneDialer.Open +905321000001", output);
         Assert.Contains("whatsapp://send?", output);
@@ -125,15 +125,15 @@ public class ProfileJobTests : AppTest
         Assert.Equal(2, cut.FindAll("ul.list").Count);
         Assert.DoesNotContain(cut.FindAll("button"), b => b.TextContent == "Nakliye");
 
-        cut.FindAll("button").First(b => b.TextContent == "Galeri").Click();
+        cut.InvokeAsync(() => cut.FindAll("button").First(b => b.TextContent == "Galeri").ClickAsync(new())).Wait();
         Assert.Equal(approved, cut.FindAll("img.card-img-top").Select(i => i.GetAttribute("src")!.Split('/').Last()));
-        cut.Find("a:has(img.card-img-top)").Click();
+        cut.InvokeAsync(() => cut.Find("a:has(img.card-img-top)").ClickAsync(new())).Wait();
         Assert.Contains("flex", cut.Find(".map-overlay").GetAttribute("style"));
         Assert.EndsWith("/" + approved[0], cut.Find(".map-overlay img").GetAttribute("src"));
-        cut.Find(".x-button").Click();
+        cut.InvokeAsync(() => cut.Find(".x-button").ClickAsync(new())).Wait();
         Assert.Contains("none", cut.Find(".map-overlay").GetAttribute("style"));
 
-        Assert.Contains("PhoneDialer.Open +905321000001", Phone(() => cut.Find("button.btn-primary").Click()));
+        Assert.Contains("PhoneDialer.Open +905321000001", Phone(() => cut.InvokeAsync(() => cut.Find("button.btn-primary").ClickAsync(new()))));
 
         var carrier = Render<Pages.ProfilGoruntule>(p => p.Add(x => x.UserId, U + "5"));
         carrier.WaitForAssertion(() => carrier.FindAll("button").First(b => b.TextContent == "Nakliye").Click(), Wait);
@@ -206,7 +206,7 @@ public class ProfileJobTests : AppTest
                 (u.Cari.CariTipi, u.Cari.CariAdi, u.Cari.CariVergiNo, u.Cari.CariIl, u.Cari.CariIlce, u.Cari.CariMahalle, u.Cari.CariAdres, u.Cari.IsCariHizmetAktif));
         }
         Assert.Contains("\"Role\":\"Satici\"", SecureStorage.Default.GetAsync("UserData").Result);
-        cut.FindAll("button").First(b => b.TextContent == "Hesabı Sil").Click();
+        cut.InvokeAsync(() => cut.FindAll("button").First(b => b.TextContent == "Hesabı Sil").ClickAsync(new())).Wait();
         Assert.EndsWith("/Uyeliksil", CurrentUri);
     }
 

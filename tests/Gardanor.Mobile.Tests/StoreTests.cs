@@ -168,6 +168,24 @@ public class StoreJobTests : StoreTest
 public class StoreRuleTests : StoreTest
 {
     [Fact]
+    public void MyStore_description_saved_after_the_location_keeps_the_new_location()
+    {
+        SignIn("5321000001");
+        var cut = Render<MyStore>();
+        cut.WaitForAssertion(() => Button(cut, "Mağaza Konumunu Ayarla"), Wait);
+        Click(cut, "Mağaza Konumunu Ayarla");
+        cut.WaitForAssertion(() => Assert.StartsWith("Enlem: 41", cut.Find("p.konum").TextContent), Wait);
+        Click(cut, "Mağaza Konumunu Kaydet");
+        cut.WaitForAssertion(() => Assert.Contains("Mağaza Konumu Kaydedildi.", Alerts()), Wait);
+
+        Act(cut, () => cut.Find("button.btn-success.mb-1").Click());
+        Act(cut, () => cut.Find("textarea").Change("Boya ve badana."));
+        Act(cut, () => cut.Find("form").Submit());
+        cut.WaitForAssertion(() => Assert.Equal("Boya ve badana.", Locked(s => s.MagazaOf(Yilmaz)!.MagazaAciklama)), Wait);
+        Assert.Equal((41.0082, 28.9784), Locked(s => (s.MagazaOf(Yilmaz)!.Latitude, s.MagazaOf(Yilmaz)!.Longitude)));
+    }
+
+    [Fact]
     public void MyPictures_refuses_a_15th_photo_until_one_is_deleted()
     {
         SignIn("5321000001");

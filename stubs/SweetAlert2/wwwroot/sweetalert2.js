@@ -1,12 +1,12 @@
 // Stand-in for the SweetAlert2 dialog script used by CurrieTechnologies.Razor.SweetAlert2.
 // Defines window.gardanorSweetAlert2.fire(options) -> Promise<string>:
-//  - toast (options.toast): shown in a corner, closes by itself after ~3 s, resolves at once with "";
+//  - toast (options.toast): shown in a corner with its confirm button; as SweetAlert2 without a timer, it stays
+//    until that button is clicked and resolves "true" then;
 //  - dialog: modal with icon, title, text, confirm button and (showCancelButton) cancel button;
 //    resolves "true" on confirm, "" on cancel, Escape or a click on the backdrop.
 (function () {
   "use strict";
 
-  var TOAST_MS = 3000;
   var CSS_NAME = "sweetalert2.css";
   var GLYPHS = { success: "\u2713", error: "\u2715", warning: "!", info: "i", question: "?" };
 
@@ -59,20 +59,17 @@
     if (o.title) body.appendChild(el("div", "swal2-title", o.title));
     if (o.text) body.appendChild(el("div", "swal2-html-container", o.text));
     t.appendChild(body);
-    var close = el("button", "swal2-close", "\u00d7");
-    close.type = "button";
-    close.setAttribute("aria-label", o.confirmButtonText || "Close");
-    t.appendChild(close);
-    var done = false;
-    function remove() {
-      if (done) return;
-      done = true;
-      if (t.parentNode) t.parentNode.removeChild(t);
-    }
-    close.addEventListener("click", remove);
+    var confirm = el("button", "swal2-confirm", o.confirmButtonText || "OK");
+    confirm.type = "button";
+    if (o.confirmButtonColor) confirm.style.backgroundColor = o.confirmButtonColor;
+    t.appendChild(confirm);
     toastContainer().appendChild(t);
-    setTimeout(remove, TOAST_MS);
-    return Promise.resolve("");
+    return new Promise(function (resolve) {
+      confirm.addEventListener("click", function () {
+        if (t.parentNode) t.parentNode.removeChild(t);
+        resolve("true");
+      });
+    });
   }
 
   function showDialog(o) {

@@ -1,14 +1,14 @@
 // Stand-in for Syncfusion.Blazor (the package is not served here).
 // SfDropDownList<TValue,TItem>: a drop-down rendered as a plain <select> over DataSource.
 //   <select data-sf-standin="SfDropDownList" (class/id/... as given) [disabled]>
-//     <option value="">{Placeholder}</option>            (always first, the "nothing chosen" entry)
+//     <option value="" disabled>{Placeholder}</option>   (always first, the "nothing chosen" entry; it cannot be
+//                                                          chosen again, as the app's lists have no clear button)
 //     <option value="{item value}" [selected]>{item text}</option> ...
 //   </select>
 // Item value/text: the item properties named by DropDownListFieldSettings Value/Text, or the item
 // itself when no field settings are given (string items). Option values use invariant text.
 //   DOM "change" -> Value set, ValueChanged(value) (so @bind-Value is updated first), EditForm field
 //                   notified, then DropDownListEvents.ValueChange(ChangeEventArgs{Value, ItemData}).
-// Choosing the empty option gives default(TValue) and ItemData default.
 // DropDownListFieldSettings and DropDownListEvents register with the list through a CascadingValue.
 using System.Linq.Expressions;
 using System.Reflection;
@@ -110,7 +110,8 @@ namespace Syncfusion.Blazor.DropDowns
             builder.OpenElement(10, "option");
             builder.AddAttribute(11, "value", "");
             builder.AddAttribute(12, "selected", !hasValue);
-            builder.AddContent(13, Placeholder ?? "");
+            builder.AddAttribute(13, "disabled", true);
+            builder.AddContent(14, Placeholder ?? "");
             builder.CloseElement();
 
             if (DataSource != null)
@@ -118,10 +119,10 @@ namespace Syncfusion.Blazor.DropDowns
                 foreach (var item in DataSource)
                 {
                     var key = _fields.KeyOf(item);
-                    builder.OpenElement(14, "option");
-                    builder.AddAttribute(15, "value", key);
-                    builder.AddAttribute(16, "selected", hasValue && key == selectedKey);
-                    builder.AddContent(17, _fields.TextOf(item));
+                    builder.OpenElement(15, "option");
+                    builder.AddAttribute(16, "value", key);
+                    builder.AddAttribute(17, "selected", hasValue && key == selectedKey);
+                    builder.AddContent(18, _fields.TextOf(item));
                     builder.CloseElement();
                 }
             }
