@@ -190,8 +190,8 @@ public class AccountRuleTests : AccountTest
     {
         var cut = Render<Register>();
         var names = cut.FindAll("input[data-sf-standin='SfTextBox']");
-        names[0].Input("selin");
-        names[1].Input("yıldız");
+        names[0].Change("Ali");
+        names[1].Change("Veli");
         foreach (var gsm in new[] { "0 (444) 999-88-77", "0 (544) 999-88" })
         {
             cut.Find("input[data-mask]").Change(gsm);
