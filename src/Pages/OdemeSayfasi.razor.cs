@@ -300,7 +300,7 @@ namespace Gardanor.Mobile.Pages
 
         private async Task CheckAy()
         {
-            if (Convert.ToInt32(Kart.SktAy) <= 0 || Convert.ToInt32(Kart.SktAy) > 12)
+            if (!int.TryParse(Kart.SktAy, out var ay) || ay <= 0 || ay > 12)
             {
                 await Swal.FireAsync(new SweetAlertOptions
                 {
@@ -318,7 +318,7 @@ namespace Gardanor.Mobile.Pages
 
         private async Task CheckYil()
         {
-            if (Convert.ToInt32(Kart.SktYil) >= DateTime.UtcNow.Year && Convert.ToInt32(Kart.SktYil) <= DateTime.UtcNow.AddYears(10).Year)
+            if (int.TryParse(Kart.SktYil, out var yil) && yil >= DateTime.UtcNow.Year && yil <= DateTime.UtcNow.AddYears(10).Year)
             {
 
             }

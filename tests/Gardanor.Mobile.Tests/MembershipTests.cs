@@ -291,21 +291,22 @@ public class MembershipRuleTests : MembershipTest
         await cut.FindAll("input")[1].ChangeAsync("ALI VELI");
         await cut.FindAll("input")[4].ChangeAsync("123");
         int year = DateTime.UtcNow.Year;
-        foreach (var (month, ok) in new[] { ("13", false), ("00", false), ("12", true) })
+        foreach (var (month, ok) in new[] { ("13", false), ("00", false), ("12", true), ("", false), ("12", true) })
         {
             int before = Alerts().Count;
             await cut.FindAll("input")[2].ChangeAsync(month);
             Assert.Equal(ok ? before : before + 1, Alerts().Count);
             Assert.Equal(ok ? "12" : "", cut.FindAll("input")[2].GetAttribute("value") ?? "");
         }
-        Assert.Equal(2, Alerts().Count(t => t == "Hatalı Ay Girdiniz. Kontrol Edin."));
-        foreach (var (y, ok) in new[] { (year + 11, false), (year + 10, true), (year, true), (year - 1, false) })
+        Assert.Equal(3, Alerts().Count(t => t == "Hatalı Ay Girdiniz. Kontrol Edin."));
+        foreach (var (y, ok) in new[] { ($"{year + 11}", false), ($"{year + 10}", true), ("", false), ($"{year}", true), ($"{year - 1}", false) })
         {
             int before = Alerts().Count;
-            await cut.FindAll("input")[3].ChangeAsync(y.ToString());
+            await cut.FindAll("input")[3].ChangeAsync(y);
             Assert.Equal(ok ? before : before + 1, Alerts().Count);
+            Assert.Equal(ok ? y : "", cut.FindAll("input")[3].GetAttribute("value") ?? "");
         }
-        Assert.Equal(2, Alerts().Count(t => t == "Hatalı Yıl Girdiniz. Kontrol Edin."));
+        Assert.Equal(3, Alerts().Count(t => t == "Hatalı Yıl Girdiniz. Kontrol Edin."));
 
         await cut.Find("form").SubmitAsync();
         Assert.Equal("Son Kullanma Yılını Giriniz.", cut.Find("form div.text-danger").TextContent);
