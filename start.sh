@@ -27,6 +27,9 @@ if ! compgen -G "stubs/GardaNorApi/*.csproj" > /dev/null; then
   echo "warning: stubs/GardaNorApi has no project; starting without the API stand-in" >&2
 fi
 
+# The host page's stylesheets (Bootstrap 5.3.9, Ionicons 2.0.1) from the npm registry (stubs/MauiHost/package.json).
+(cd stubs/MauiHost && npm install --no-audit --no-fund --loglevel=error)
+
 # Build once, one project after the other (no parallel builds of the shared projects).
 if [ "$have_api" = 1 ]; then dotnet build stubs/GardaNorApi -nologo -v quiet; fi
 dotnet build stubs/PayTr -nologo -v quiet

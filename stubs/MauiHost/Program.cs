@@ -1,7 +1,7 @@
 // Stand-in for MAUI's BlazorWebView: a Blazor Server host that runs the app (Gardanor.Mobile) in a browser.
 // As BlazorWebView: the app's root component Gardanor.Mobile.Main runs interactively without prerendering,
-// the app's wwwroot is served at the site root, and the app's own service registration
-// (MauiProgram.RegisterServices) is used. In place of the phone's network: every IHttpClientFactory client
+// the app's wwwroot is served at the site root (the host page's npm stylesheets at /lib), and the app's own
+// service registration (MauiProgram.RegisterServices) is used. In place of the phone's network: every IHttpClientFactory client
 // sends the API hosts to the API stand-in (ApiRedirectHandler), and SD's PayTR and picture addresses and
 // BaseService.ApiKey come from configuration (appsettings.json, environment variables, command line).
 // As on the phone, the app runs in Turkish (tr-TR).
@@ -9,6 +9,7 @@ using System.Globalization;
 using GardaNor.DAL;
 using GardaNor.Mobile.Services;
 using Microsoft.AspNetCore.Http.HttpResults;
+using Microsoft.Extensions.FileProviders;
 
 namespace GardaNor.MauiHost;
 
@@ -50,6 +51,13 @@ public class Program
 
         app.UseAntiforgery();
         app.MapStaticAssets();
+
+        // The host page's stylesheets (Bootstrap, Ionicons), which start.sh installs from npm into node_modules/.
+        var lib = Path.Combine(app.Environment.ContentRootPath, "node_modules");
+        if (Directory.Exists(lib))
+        {
+            app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(lib), RequestPath = "/lib" });
+        }
         app.MapRazorComponents<App>()
             .AddInteractiveServerRenderMode()
             .AddAdditionalAssemblies(typeof(Gardanor.Mobile.Main).Assembly);
