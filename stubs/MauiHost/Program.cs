@@ -1,9 +1,10 @@
 // Stand-in for MAUI's BlazorWebView: a Blazor Server host that runs the app (Gardanor.Mobile) in a browser.
 // As BlazorWebView: the app's root component Gardanor.Mobile.Main runs interactively without prerendering,
 // the app's wwwroot is served at the site root (the host page's npm stylesheets at /lib), and the app's own
-// service registration (MauiProgram.RegisterServices) is used. In place of the phone's network: every IHttpClientFactory client
-// sends the API hosts to the API stand-in (ApiRedirectHandler), and SD's PayTR and picture addresses and
-// BaseService.ApiKey come from configuration (appsettings.json, environment variables, command line).
+// service registration (MauiProgram.RegisterServices) is used. In place of the phone's network: every
+// IHttpClientFactory client sends the API hosts to the API stand-in (ApiRedirectHandler), and SD's PayTR and
+// picture addresses and BaseService.ApiKey come from configuration (appsettings.json, environment variables,
+// command line).
 // As on the phone, the app runs in Turkish (tr-TR).
 using System.Globalization;
 using GardaNor.DAL;
@@ -58,6 +59,7 @@ public class Program
         {
             app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(lib), RequestPath = "/lib" });
         }
+
         app.MapRazorComponents<App>()
             .AddInteractiveServerRenderMode()
             .AddAdditionalAssemblies(typeof(Gardanor.Mobile.Main).Assembly);
