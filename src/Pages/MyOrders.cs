@@ -33,7 +33,7 @@ namespace Gardanor.Mobile.Pages
                 {
                     var jwtToken = new JwtSecurityTokenHandler().ReadToken(userData.AccessToken) as JwtSecurityToken;
                     SD.UserData = userData;
-                    if (jwtToken.ValidTo > DateTime.UtcNow.AddHours(3))
+                    if (jwtToken.ValidTo > DateTime.UtcNow)
                     {
                         IsLoggedIn = true;
                     }

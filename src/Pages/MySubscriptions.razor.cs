@@ -53,10 +53,9 @@ namespace Gardanor.Mobile.Pages
                 {
                     var jwtToken = new JwtSecurityTokenHandler().ReadToken(userData.AccessToken) as JwtSecurityToken;
                     SD.UserData = userData;
-                    // The user counts as logged in only if the token stays valid for more than
-                    // three more hours; a token expiring sooner is treated as logged out, although
-                    // SD.UserData has already been set.
-                    if (jwtToken.ValidTo > DateTime.UtcNow.AddHours(3))
+                    // The user counts as logged in while the token has not expired; ValidTo is in
+                    // UTC, so it is compared with UtcNow. SD.UserData is set either way.
+                    if (jwtToken.ValidTo > DateTime.UtcNow)
                     {
                         IsLoggedIn = true;
                     }

@@ -43,7 +43,7 @@ public partial class NewSubscription
                 var tokenResult = new JwtSecurityTokenHandler().ReadToken(userData.AccessToken) as JwtSecurityToken;
                 SD.UserData = userData;
 
-                if (tokenResult.ValidTo > DateTime.UtcNow.AddHours(3)) { IsLoggedIn = true; }
+                if (tokenResult.ValidTo > DateTime.UtcNow) { IsLoggedIn = true; }
                 if (IsLoggedIn)
                 {
                     var response = await _MuhasebeService.GetActiveOrderWithSubscriptionsByUserId<DAL.Dto.Responses.ResponseDto>(userData.UserId, userData.AccessToken);

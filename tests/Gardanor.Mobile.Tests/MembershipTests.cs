@@ -74,7 +74,10 @@ public class MembershipJobTests : MembershipTest
     [Fact]
     public void J14_MySubscriptions_shows_pending_banner_paid_cards_or_empty_message()
     {
-        SignIn("5321000002");
+        var user = SignIn("5321000002");
+        // a token with under three hours left is still valid: the user stays signed in
+        lock (Store.Gate) user.AccessToken = Store.IssueTokens(Store.FindUserByGsm("5321000002")!, TimeSpan.FromHours(1)).Token;
+        SecureStorage.Default.SetAsync("UserData", Newtonsoft.Json.JsonConvert.SerializeObject(user)).Wait();
         var cut = Render<MySubscriptions>();
         cut.WaitForAssertion(() =>
         {
