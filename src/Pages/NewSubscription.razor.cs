@@ -58,7 +58,7 @@ public partial class NewSubscription
                             return;
                         }
                     }
-                    else
+                    // no open order: the packages and the unpaid categories are loaded
                     {
                         var responsePaket = await _MuhasebeService.GetAllUyelikPaket<DAL.Dto.Responses.ResponseDto>(true, userData.AccessToken);
                         if (responsePaket != null && responsePaket.IsSuccess)
@@ -102,7 +102,7 @@ public partial class NewSubscription
     }
     void OnChangePaket(Syncfusion.Blazor.DropDowns.ChangeEventArgs<int, UyelikPaket> args)
     {
-        ToplamTutar = Math.Round((BekleyenOdeme * Convert.ToDouble(args.ItemData.Fiyat)), MidpointRounding.ToEven).ToString("N2");
+        ToplamTutar = Math.Round((BekleyenOdeme * Convert.ToDouble(args.ItemData.Fiyat)), 2, MidpointRounding.ToEven).ToString("N2");
         Tutar = args.ItemData.Fiyat.ToString("N2");
         Sure = args.ItemData.PaketAdi;
         PaketFiyati = args.ItemData.Fiyat;
@@ -145,6 +145,21 @@ public partial class NewSubscription
                     addedOrder = JsonConvert.DeserializeObject<Order>(Convert.ToString(response.Result));
                     await Task.Run(async () => await SecureStorage.Default.SetAsync("OrderId", addedOrder.Id.ToString()));
                 }
+                else
+                {
+                    IsLoading = false;
+                    StateHasChanged();
+                    await Swal.FireAsync(new SweetAlertOptions
+                    {
+                        Title = "Hata",
+                        Text = "Sipariş oluşturulamadı, ödemeye geçilmedi. Lütfen tekrar deneyin.",
+                        Icon = SweetAlertIcon.Error,
+                        Toast = true,
+                        ConfirmButtonColor = "#053828",
+                        ConfirmButtonText = "Tamam"
+                    });
+                    return;
+                }
                 object[][] user_basket = new object[][] { };
                 foreach (var item in Kategoriler)
                 {
@@ -175,6 +190,22 @@ public partial class NewSubscription
                         };
                         await _MuhasebeService.OrderaSubscriptionEkle<DAL.Dto.Responses.ResponseDto>(upsertDto, userData.AccessToken);
                     }
+                    else
+                    {
+                        await _MuhasebeService.OrderSubscriptionIptalEt<DAL.Dto.Responses.ResponseDto>(addedOrder.Id, userData.AccessToken);
+                        IsLoading = false;
+                        StateHasChanged();
+                        await Swal.FireAsync(new SweetAlertOptions
+                        {
+                            Title = "Hata",
+                            Text = "Abonelik kaydedilemedi, ödemeye geçilmedi. Lütfen tekrar deneyin.",
+                            Icon = SweetAlertIcon.Error,
+                            Toast = true,
+                            ConfirmButtonColor = "#053828",
+                            ConfirmButtonText = "Tamam"
+                        });
+                        return;
+                    }
 
 
                 }
@@ -189,6 +220,7 @@ public partial class NewSubscription
             else
             {
                 IsLoading = false;
+                StateHasChanged();
                 await Swal.FireAsync(new SweetAlertOptions
                 {
                     Title = "Bilgi",

@@ -135,6 +135,21 @@ public class MembershipJobTests : MembershipTest
         {
             Assert.Single(Store.Orders, o => o.UserId == SahinId);
         }
+
+        // a subscription or an order the server refuses stops before payment; the half-made order is cancelled
+        var user = SignIn("5321000002");
+        Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>().NavigateTo("/NewSubscription");
+        var failing = Render<NewSubscription>();
+        failing.WaitForAssertion(() => Assert.Single(failing.FindAll("ul li")), Wait);
+        failing.Find("select").Change("1");
+        lock (Store.Gate) Store.Paketler.Single(p => p.Id == 1).IsActive = false;
+        failing.Find("a.btn-success").Click();
+        failing.WaitForAssertion(() => Assert.Equal("Abonelik kaydedilemedi, ödemeye geçilmedi. Lütfen tekrar deneyin.", Alerts().Last()), Wait);
+        lock (Store.Gate) Assert.True(Store.Orders.Single(o => o.UserId == user.UserId && !o.IsOdendi).IsIptal);
+        lock (Store.Gate) Store.Users.RemoveAll(u => u.Id == user.UserId);
+        failing.Find("a.btn-success").Click();
+        failing.WaitForAssertion(() => Assert.Equal("Sipariş oluşturulamadı, ödemeye geçilmedi. Lütfen tekrar deneyin.", Alerts().Last()), Wait);
+        Assert.EndsWith("/NewSubscription", CurrentUri);
     }
 
     [Fact]
