@@ -316,7 +316,7 @@ namespace Gardanor.Mobile.Pages
 
         private async Task OdemeAl()
         {
-            if (ToplamTutar != "0" || order.Tutar != 0)
+            if (ToplamTutar != "Ücretsiz")
             {
                 IpAddress = await ConnectivityHelper.GetIPAddress();
 
@@ -339,7 +339,7 @@ namespace Gardanor.Mobile.Pages
                     user_address = Cari.CariAdres + " " + Cari.CariIlce + " " + Cari.CariIl,
                     user_ip = IpAddress,
                     user_phone = Data.UserName,
-                    payment_amount = Convert.ToDouble(ToplamTutar) * 100,
+                    payment_amount = Math.Round(Convert.ToDouble(ToplamTutar) * 100),
                     test_mode = 0
                 };
 
@@ -351,12 +351,20 @@ namespace Gardanor.Mobile.Pages
 
                 var hashSTR = $"{Request.merchant_id}{Request.user_ip}{Request.merchant_oid}{Request.email}{Request.payment_amount}{Request.user_basket}{1}{Request.max_installment}{Request.currency}{Request.test_mode}{Request.merchant_salt}";
                 var key = Request.merchant_key;
-                var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(key));
+                using var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(key));
                 var hashBytes = hmac.ComputeHash(Encoding.UTF8.GetBytes(hashSTR));
                 Request.paytr_token = Convert.ToBase64String(hashBytes);
 
                 #endregion
-                var paymentResult = await _PayTrService.MakePaymentWithIFrame(Request);
+                SyncMode_Response? paymentResult = null;
+                try
+                {
+                    paymentResult = await _PayTrService.MakePaymentWithIFrame(Request);
+                }
+                catch (Exception ex)
+                {
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                }
 
                 if (paymentResult != null)
                 {

@@ -1,6 +1,7 @@
 using Bunit;
 using Xunit;
 using CurrieTechnologies.Razor.SweetAlert2;
+using GardaNor.DAL;
 using GardaNor.PayTr;
 using Gardanor.Mobile.Pages;
 using Microsoft.Maui.Storage;
@@ -167,6 +168,9 @@ public class MembershipJobTests : MembershipTest
         Assert.Equal("45000", call.Form["payment_amount"]);
         Assert.Contains(Alerts(), t => t!.StartsWith("Ödeme servisi kullanılamıyor"));
         Assert.Empty(cut.FindAll("#paytriframe"));
+        SD.PaytrIframeTokenUrl = "http://127.0.0.1:1/odeme/api/get-token"; // the gateway cannot be reached
+        cut.InvokeAsync(() => cut.Find("button.btn-primary").ClickAsync(new())).Wait();
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("#paytriframe")), Wait);
 
         cut.Find("button.btn-outline-danger").Click();
         cut.WaitForAssertion(() => Assert.EndsWith("/NewSubscription", CurrentUri), Wait);
@@ -175,6 +179,15 @@ public class MembershipJobTests : MembershipTest
         {
             Assert.DoesNotContain(Store.Subscriptions, s => s.UserId == SahinId);
         }
+
+        // a price with kuruş: the total keeps its kuruş and goes to the gateway as whole kuruş
+        lock (Store.Gate) Store.Paketler.Single(p => p.Id == 1).Fiyat = 100.99m;
+        SD.PaytrIframeTokenUrl = PayTrServer.Address + "odeme/api/get-token";
+        StartOrder(Sahin);
+        var kurus = Render<IFrameOdemeSayfasi>();
+        Loaded(kurus, "302,97 ₺");
+        kurus.Find("button.btn-primary").Click();
+        kurus.WaitForAssertion(() => Assert.Equal("30297", PayTrGateway.LastCall!.Form["payment_amount"]), Wait);
     }
 
     [Fact]
