@@ -365,7 +365,7 @@ namespace Gardanor.Mobile.Pages
                     ConfirmButtonColor = "#006633",
                     ConfirmButtonText = "Tamam"
                 });
-                Kart.SktAy = "";
+                Kart.SktYil = "";
                 StateHasChanged();
             }
             else if (Convert.ToInt32(Kart.SktYil) < DateTime.UtcNow.Year)
@@ -420,7 +420,7 @@ namespace Gardanor.Mobile.Pages
                 string hashStr = Request.merchant_id + Request.user_ip + Request.merchant_oid + Request.email + Request.payment_amount + Request.payment_type +
                     Request.installment_count + Request.currency + Request.test_mode + Request.non_3d + Request.merchant_salt;
 
-                var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(Request.merchant_key));
+                using var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(Request.merchant_key));
                 var hashBytes = hmac.ComputeHash(Encoding.UTF8.GetBytes(hashStr));
 
                 Request.paytr_token = Convert.ToBase64String(hashBytes);
@@ -431,7 +431,15 @@ namespace Gardanor.Mobile.Pages
                     Request.user_basket = encodedUserBasket;
                 }
 
-                var data = await _PayTrService.MakePaymentWithDirectApi(Request);
+                SyncMode_Response? data = null;
+                try
+                {
+                    data = await _PayTrService.MakePaymentWithDirectApi(Request);
+                }
+                catch (Exception ex)
+                {
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                }
                 if (data != null)
                 {
                     if (data.status == "failed")
@@ -488,6 +496,8 @@ namespace Gardanor.Mobile.Pages
                     }
                 }
 
+                _spinnerClass = "";
+                IsLoading = false;
                 StateHasChanged();
             }
         }

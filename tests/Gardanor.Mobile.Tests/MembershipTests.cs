@@ -224,6 +224,9 @@ public class MembershipJobTests : MembershipTest
         Assert.Equal("12", call.Form["expiry_month"]);
         Assert.Equal("450", call.Form["payment_amount"]);
         Assert.Contains(Alerts(), t => t!.StartsWith("Ödeme alınamadı"));
+        SD.PaytrPostUrl = "http://127.0.0.1:1/odeme"; // the gateway cannot be reached
+        await cut.Find("form").SubmitAsync();
+        Assert.Contains("display: none", cut.Find("div.loading-overlay").GetAttribute("style"));
 
         cut.Find("button.btn-outline-danger").Click();
         cut.WaitForAssertion(() => Assert.EndsWith("/NewSubscription", CurrentUri), Wait);
