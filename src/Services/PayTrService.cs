@@ -46,8 +46,8 @@ namespace Gardanor.Mobile.Services
 
         {
 
-            var client = new HttpClient();
-            var hhtp_request = new HttpRequestMessage();
+            using var client = new HttpClient();
+            using var hhtp_request = new HttpRequestMessage();
 
 
             hhtp_request.Headers.Add("Accept", "application/json");
@@ -90,7 +90,7 @@ namespace Gardanor.Mobile.Services
 
             hhtp_request.Method = HttpMethod.Post;
 
-            var httpResponse = await client.SendAsync(hhtp_request);
+            using var httpResponse = await client.SendAsync(hhtp_request);
 
             var responseData = await httpResponse.Content.ReadAsStringAsync();
 
@@ -100,8 +100,8 @@ namespace Gardanor.Mobile.Services
 
         public async Task<SyncMode_Response> MakePaymentWithIFrame(IFRequest_PayTr request)
         {
-            var client = new HttpClient();
-            var hhtp_request = new HttpRequestMessage();
+            using var client = new HttpClient();
+            using var hhtp_request = new HttpRequestMessage();
 
 
             hhtp_request.Headers.Add("Accept", "application/json");
@@ -139,7 +139,7 @@ namespace Gardanor.Mobile.Services
 
             hhtp_request.Method = HttpMethod.Post;
 
-            var httpResponse = await client.SendAsync(hhtp_request);
+            using var httpResponse = await client.SendAsync(hhtp_request);
 
             var responseData = await httpResponse.Content.ReadAsStringAsync();
 
