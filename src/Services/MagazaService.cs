@@ -43,19 +43,19 @@ namespace Gardanor.Mobile.Services
 
         public async Task<T> GetPictursByUser<T>(string userId)
         {
-            var apiRequest = new ApiRequest { ApiType = ApiType.GET, Url = "https://api.gardanor.example/api/v1/picture/GetAllPicsByUser" + userId };
+            var apiRequest = new ApiRequest { ApiType = ApiType.GET, Url = "https://api.gardanor.example/api/v1/picture/GetAllPicsByUser/" + userId };
             return await SendAsync<T>(apiRequest);
         }
 
         public async Task<T> GetApprovedPictursByUser<T>(string userId)
         {
-            var apiRequest = new ApiRequest { ApiType = ApiType.GET, Url = "https://api.gardanor.example/api/v1/picture/GetApprovedPicsByUser" + userId };
+            var apiRequest = new ApiRequest { ApiType = ApiType.GET, Url = "https://api.gardanor.example/api/v1/picture/GetApprovedPicsByUser/" + userId };
             return await SendAsync<T>(apiRequest);
         }
 
         public async Task<T> ChageProfilePic<T>(string picId, string token)
         {
-            var apiRequest = new ApiRequest { ApiType = ApiType.GET, Url = "https://api.gardanor.example/api/v1/picture/ChangeProfilePic" + picId, AccessToken = token };
+            var apiRequest = new ApiRequest { ApiType = ApiType.GET, Url = "https://api.gardanor.example/api/v1/picture/ChangeProfilePic/" + picId, AccessToken = token };
             return await SendAsync<T>(apiRequest);
         }
 

@@ -14,10 +14,9 @@ public static class MagazaEndpoints
         api.Get("magaza/KalkisSehirListele", Guard.None, KalkisSehirListele);
         api.Get("magaza/VarisSehirlerByKalkisSehir/{sehir?}", Guard.None, VarisSehirler);
         api.Get("magaza/GetTasiyicilarByKalkisVaris", Guard.None, Tasiyicilar);
-        // The app joins the id to the word without a slash.
-        api.Get("picture/GetAllPicsByUser{userId}", Guard.None, c => PicsByUser(c, approvedOnly: false));
-        api.Get("picture/GetApprovedPicsByUser{userId}", Guard.None, c => PicsByUser(c, approvedOnly: true));
-        api.Get("picture/ChangeProfilePic{picId}", Guard.Token, ChangeProfilePic);
+        api.Get("picture/GetAllPicsByUser/{userId}", Guard.None, c => PicsByUser(c, approvedOnly: false));
+        api.Get("picture/GetApprovedPicsByUser/{userId}", Guard.None, c => PicsByUser(c, approvedOnly: true));
+        api.Get("picture/ChangeProfilePic/{picId}", Guard.Token, ChangeProfilePic);
     }
 
     private static IResult UpsertMagaza(Call call)
