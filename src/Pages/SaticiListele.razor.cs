@@ -757,11 +757,12 @@ namespace Gardanor.Mobile.Pages
                     status = PermissionStatus.Unknown;
                     status = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
 
-                    // Because && binds tighter than ||, this loop continues while the status is
-                    // Disabled (and neither Granted nor Restricted), or while it is Denied. The
-                    // explanatory dialog is shown at most once, but the OS permission request
-                    // repeats on each pass until one of those conditions ends.
-                    while (status != PermissionStatus.Granted && status != PermissionStatus.Restricted && status == PermissionStatus.Disabled || status == PermissionStatus.Denied)
+                    // Because && binds tighter than ||, this asks only when the status is
+                    // Disabled (and neither Granted nor Restricted), or when it is Denied. The
+                    // explanatory dialog and the OS permission request are made once; if the
+                    // permission is still refused, the location read below fails and the
+                    // "Lokasyon Servisi Kapalı" toast is shown.
+                    if (status != PermissionStatus.Granted && status != PermissionStatus.Restricted && status == PermissionStatus.Disabled || status == PermissionStatus.Denied)
                     {
                         if (!requestResult)
                         {
@@ -1080,17 +1081,19 @@ namespace Gardanor.Mobile.Pages
         }
 
         /// <summary>
-        /// This runs a radius search around the current position. The IlilceAra key is removed
-        /// first, so a later restore does not treat these results as a keyword search.
+        /// This runs a radius search around the current position. The IlilceAra and Keyword keys
+        /// are removed first, so a later restore does not treat these results as a keyword search.
         /// </summary>
         private async Task GetSaticiListByKategoriDistance()
         {
             try
             {
                 IsLoading = true;
+                IlilceAra = false;
                 StateHasChanged();
                 bool a = await Task.Run(() =>
                 {
+                    SecureStorage.Default.Remove("Keyword");
                     return SecureStorage.Default.Remove("IlilceAra");
                 });
 
@@ -1338,13 +1341,16 @@ namespace Gardanor.Mobile.Pages
                 return SecureStorage.Default.Remove("Keyword");
             });
 
-            var result = await _PttService.GetIller<ResponseDto>();
+            var result = await _MagazaService.KalkisSehirListele<ResponseDto>();
             if (result != null)
             {
                 if (result.IsSuccess)
                 {
-                    Iller = JsonConvert.DeserializeObject<List<string>>(Convert.ToString(result.Result));
-
+                    KalkisIlList = JsonConvert.DeserializeObject<List<DropdownItem>>(Convert.ToString(result.Result));
+                    await Task.Run(async () =>
+                    {
+                        await SecureStorage.Default.SetAsync("KalkisIlListStr", Convert.ToString(result.Result));
+                    });
                 }
             }
 

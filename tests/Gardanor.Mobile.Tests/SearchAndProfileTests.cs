@@ -85,6 +85,49 @@ public class SearchJobTests : AppTest
     }
 
     [Fact]
+    public void DistanceSearchAfterAClearedKeywordShowsAndRestoresDistances()
+    {
+        SignIn("5551112233");
+        var first = Open("Id=1&IsNakliye=0");
+        first.WaitForAssertion(() => Assert.Equal(3, Cards(first).Length), Wait);
+        first.InvokeAsync(() => first.Find("input.form-control-lg").Change("kağıthane")).Wait();
+        first.InvokeAsync(() => first.Find("button.btn-search").Click()).Wait();
+        first.WaitForAssertion(() => Assert.Equal(new[] { "DEMİR TESİSAT" }, Cards(first)), Wait);
+        first.InvokeAsync(() => first.Find("input.form-control-lg").Change("")).Wait();
+        first.InvokeAsync(() => first.Find("input[type=range]").Change("5")).Wait();
+        first.WaitForAssertion(() => Assert.Equal(new[] { "YILMAZ TADİLAT" }, Cards(first)), Wait);
+        Assert.Contains("Km", first.Find("div.col-3.text-center label").TextContent);
+
+        var cut = Open("Id=1&IsNakliye=0");
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "YILMAZ TADİLAT" }, Cards(cut)), Wait);
+        Assert.Contains("Km", cut.Find("div.col-3.text-center label").TextContent);
+        Assert.Single(cut.FindAll("input[type=range]"));
+    }
+
+    [Fact]
+    public void CityToCityAfterRestoringALocationSearchListsDepartureCities()
+    {
+        SignIn("5551112233");
+        var first = Open("IsNakliye=1&Id=26");
+        first.WaitForAssertion(() => Assert.Equal(2, first.FindAll("select")[0].QuerySelectorAll("option").Length), Wait);
+        first.InvokeAsync(() => first.FindAll("div.my-2").First(d => d.TextContent.Contains("Konuma göre Ara")).ClickAsync(new())).Wait();
+        first.WaitForAssertion(() => Assert.Single(Cards(first)), Wait);
+
+        var cut = Open("IsNakliye=1&Id=26");
+        cut.WaitForAssertion(() => Assert.Single(Cards(cut)), Wait);
+        cut.InvokeAsync(() => cut.FindAll("div.my-2").First(d => d.TextContent.Contains("Şehirden Şehire Ara")).ClickAsync(new())).Wait();
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "", "İstanbul" },
+            cut.FindAll("select")[0].QuerySelectorAll("option").Select(o => o.GetAttribute("value"))), Wait);
+        cut.InvokeAsync(() => cut.FindAll("select")[0].Change("İstanbul")).Wait();
+        cut.WaitForAssertion(() => Assert.Contains("Ankara", cut.FindAll("select")[1].TextContent), Wait);
+        cut.InvokeAsync(() => cut.FindAll("select")[1].Change("Ankara")).Wait();
+        cut.WaitForAssertion(() => Assert.Single(Cards(cut)), Wait);
+
+        var back = Open("IsNakliye=1&Id=26");
+        back.WaitForAssertion(() => Assert.Equal("İstanbul", back.FindAll("select")[0].QuerySelector("option[selected]")?.TextContent), Wait);
+    }
+
+    [Fact]
     public void TransportSearchRefusesMissingOrSameCity()
     {
         var cut = Open("IsNakliye=1&Id=26");
