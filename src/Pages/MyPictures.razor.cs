@@ -56,12 +56,12 @@ namespace Gardanor.Mobile.Pages
                 {
                     // result.Result arrives as an untyped object. It is turned back into JSON text
                     // with Convert.ToString and then deserialized into the list.
-                    Pictures = JsonConvert.DeserializeObject<List<Picture>>(Convert.ToString(result.Result));
+                    Pictures = JsonConvert.DeserializeObject<List<Picture>>(Convert.ToString(result.Result)) ?? new List<Picture>();
                     // IsLoading is cleared only on success or on an exception. A null or
                     // unsuccessful response leaves it set.
                     IsLoading = false;
-                    // If deserialization returns null, Count() throws here. The catch below then
-                    // logs it and stops the loading state.
+                    // A null or empty result gives an empty list, so the count is 0 and the page
+                    // shows "Fotoğraf Bulunmuyor.".
                     FotoSay = Pictures.Count();
                 }
             }
@@ -121,7 +121,7 @@ namespace Gardanor.Mobile.Pages
                     var result2 = await _MagazaService.GetPictursByUser<ResponseDto?>(userData.UserId);
                     if (result2 != null && result2.IsSuccess)
                     {
-                        Pictures = JsonConvert.DeserializeObject<List<Picture>>(Convert.ToString(result2.Result));
+                        Pictures = JsonConvert.DeserializeObject<List<Picture>>(Convert.ToString(result2.Result)) ?? new List<Picture>();
                         IsLoading = false;
                         StateHasChanged();
 
@@ -153,7 +153,7 @@ namespace Gardanor.Mobile.Pages
                     var result2 = await _MagazaService.GetPictursByUser<ResponseDto?>(userData.UserId);
                     if (result2 != null && result2.IsSuccess)
                     {
-                        Pictures = JsonConvert.DeserializeObject<List<Picture>>(Convert.ToString(result2.Result));
+                        Pictures = JsonConvert.DeserializeObject<List<Picture>>(Convert.ToString(result2.Result)) ?? new List<Picture>();
                         FotoSay = Pictures.Count();
                         IsLoading = false;
                         StateHasChanged();

@@ -130,6 +130,10 @@ namespace Gardanor.Mobile.Pages
 
                     StateHasChanged();
                 }
+                else
+                {
+                    IsLoading = false;
+                }
             }
             catch (Exception ex)
             {
@@ -172,6 +176,10 @@ namespace Gardanor.Mobile.Pages
                     ShowMagazaEdit = true;
                     StateHasChanged();
                 }
+                else
+                {
+                    IsLoading = false;
+                }
 
             }
             catch (Exception ex)
@@ -212,7 +220,7 @@ namespace Gardanor.Mobile.Pages
             // düzenle butonu
             builder.OpenElement(16, "div");
             builder.AddAttribute(17, "class", "col-3 text-end align-content-end ");
-            if (!ShowMagazaEdit)
+            if (!ShowMagazaEdit && Magazam != null)
             {
                 builder.OpenElement(18, "button");
                 builder.AddAttribute(19, "class", "btn btn-success mb-1");

@@ -885,8 +885,9 @@ using Syncfusion.Blazor.Navigations;
             else
             {
                 // A failed save turns the switch off, which hides the route fields on the next
-                // render.
+                // render, and clears the overlay.
                 IsTasimaServisAktif = false;
+                IsLoading = false;
             }
         }
         catch (Exception ex)

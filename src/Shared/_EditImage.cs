@@ -54,6 +54,8 @@ namespace Gardanor.Mobile.Shared
 
         async void Upload()
         {
+            try
+            {
             string data = await ImageEditor.GetImageDataUrlAsync();
             // An empty data URL goes to the "no photo" toast in the else branch.
             if (!String.IsNullOrEmpty(data))
@@ -101,7 +103,7 @@ namespace Gardanor.Mobile.Shared
                             {
                                 using (MemoryStream stream = new MemoryStream())
                                 {
-                                    resizedBitmap.Encode(SKEncodedImageFormat.Jpeg, 100).SaveTo(stream);
+                                    using (SKData jpeg = resizedBitmap.Encode(SKEncodedImageFormat.Jpeg, 100)) jpeg.SaveTo(stream);
                                     sonData = Convert.ToBase64String(stream.ToArray());
                                 }
                             }
@@ -127,7 +129,7 @@ namespace Gardanor.Mobile.Shared
                             {
                                 using (MemoryStream stream = new MemoryStream())
                                 {
-                                    resizedBitmap.Encode(SKEncodedImageFormat.Jpeg, 100).SaveTo(stream);
+                                    using (SKData jpeg = resizedBitmap.Encode(SKEncodedImageFormat.Jpeg, 100)) jpeg.SaveTo(stream);
                                     sonData = Convert.ToBase64String(stream.ToArray());
                                 }
                             }
@@ -198,6 +200,21 @@ namespace Gardanor.Mobile.Shared
                     }
 
                 }
+                else
+                {
+                    await Swal.FireAsync(new SweetAlertOptions
+                    {
+                        Title = "Bilgi",
+                        Text = "Fotoğraf Yüklenemedi ",
+                        Icon = SweetAlertIcon.Error,
+                        Toast = true,
+                        ConfirmButtonColor = "#053828",
+                        ConfirmButtonText = "Tamam",
+                    });
+
+                    IsLoading = false;
+                    StateHasChanged();
+                }
                 }
               
             }
@@ -214,6 +231,23 @@ namespace Gardanor.Mobile.Shared
                 });
                 IsLoading = false;
                 StateHasChanged();
+            }
+            }
+            catch (Exception ex)
+            {
+                // async void: an exception must not escape, and the overlay must not stay up.
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                IsLoading = false;
+                StateHasChanged();
+                await Swal.FireAsync(new SweetAlertOptions
+                {
+                    Title = "Bilgi",
+                    Text = "Fotoğraf Yüklenemedi ",
+                    Icon = SweetAlertIcon.Error,
+                    Toast = true,
+                    ConfirmButtonColor = "#053828",
+                    ConfirmButtonText = "Tamam",
+                });
             }
 
 
@@ -292,7 +326,7 @@ namespace Gardanor.Mobile.Shared
                     {
 
                         byte[] byteArray;
-                        var stream = await photo.OpenReadAsync();
+                        using var stream = await photo.OpenReadAsync();
                         using (var memoryStream = new MemoryStream())
                         {
                             stream.CopyTo(memoryStream);
@@ -322,7 +356,7 @@ namespace Gardanor.Mobile.Shared
 
 
                     byte[] byteArray;
-                    var stream = await myPhoto.OpenReadAsync();
+                    using var stream = await myPhoto.OpenReadAsync();
                     using (var memoryStream = new MemoryStream())
                     {
                         stream.CopyTo(memoryStream);

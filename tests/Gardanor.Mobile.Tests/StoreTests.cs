@@ -10,6 +10,8 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using SkiaSharp;
 using GardaNor.Api;
+using Microsoft.Maui.Storage;
+using Newtonsoft.Json;
 
 namespace Gardanor.Mobile.Tests;
 
@@ -56,6 +58,13 @@ public abstract class StoreTest : AppTest
         return (pic, SKBitmap.DecodeBounds(img.Data), img.ContentType);
     });
 
+    /// <summary>Leaves the user's stored session with an access token that has expired, so the stand-in refuses its saves.</summary>
+    protected void ExpireSession(UserData user)
+    {
+        lock (Store.Gate) user.AccessToken = Store.IssueTokens(Store.FindUser(user.UserId)!, TimeSpan.FromHours(-1)).Token!;
+        SecureStorage.Default.SetAsync("UserData", JsonConvert.SerializeObject(user)).Wait();
+    }
+
     protected static void Check<T>(IRenderedComponent<T> cut, string selector, bool on) where T : IComponent =>
         Act(cut, () => cut.Find(selector).Change(on));
 
@@ -71,6 +80,15 @@ public class StoreJobTests : StoreTest
         var identity = Services.GetRequiredService<IIdentityService>();
         Assert.True(identity.RegisterStep1(new UserDto { Gsm = "5329990001", Ad = "YENİ", Soyad = "SATICI", Latitude = 40, Longitude = 29 }).Result.Success);
         var user = SignIn("5329990001");
+        ExpireSession(user);
+        var refused = Render<MyStore>();
+        refused.WaitForAssertion(() => Button(refused, "Magaza Ekle"), Wait);
+        Assert.Empty(refused.FindAll("div.col-3 button"));
+        Click(refused, "Magaza Ekle");
+        Loaded(refused);
+        Assert.Null(Locked(s => s.MagazaOf(user.UserId)));
+
+        user = SignIn("5329990001");
         var cut = Render<MyStore>();
         cut.WaitForAssertion(() => Button(cut, "Magaza Ekle"), Wait);
         Click(cut, "Magaza Ekle");
@@ -90,6 +108,14 @@ public class StoreJobTests : StoreTest
         Click(cut, "Mağaza Konumunu Kaydet");
         cut.WaitForAssertion(() => Assert.Contains("Mağaza Konumu Kaydedildi.", Alerts()), Wait);
         Assert.Equal((41.0082, 28.9784), Locked(s => (s.MagazaOf(user.UserId)!.Latitude, s.MagazaOf(user.UserId)!.Longitude)));
+
+        ExpireSession(user);
+        var stale = Render<MyStore>();
+        stale.WaitForAssertion(() => Button(stale, "Mağaza Konumunu Ayarla"), Wait);
+        Act(stale, () => stale.Find("div.col-3 button").Click());
+        Act(stale, () => stale.Find("form").Submit());
+        Loaded(stale);
+        Assert.Equal("Çatı ve cephe işleri.", Locked(s => s.MagazaOf(user.UserId)!.MagazaAciklama));
     }
 
     [Fact]
@@ -130,7 +156,7 @@ public class StoreJobTests : StoreTest
     [Fact]
     public void J20_NakliyeAyar_switch_on_route_saved_and_48h_dial()
     {
-        SignIn("5321000001");
+        var user = SignIn("5321000001");
         var cut = Render<NakliyeAyar>();
         Loaded(cut);
         Assert.Empty(cut.FindAll("select"));
@@ -153,6 +179,12 @@ public class StoreJobTests : StoreTest
         Loaded(later);
         later.WaitForAssertion(() => Assert.Contains("% 75", later.Find("div.sf-progressbar").TextContent), Wait);
         Assert.Equal("Ankara", later.FindAll("select")[1].QuerySelector("option[selected]")!.TextContent);
+
+        ExpireSession(user);
+        var stale = Render<NakliyeAyar>();
+        stale.WaitForAssertion(() => Assert.Equal(2, stale.FindAll("select").Count), Wait);
+        Click(stale, "Kaydet");
+        Loaded(stale);
     }
 
     [Fact]
@@ -232,7 +264,7 @@ public class StoreRuleTests : StoreTest
     }
 
     [Fact]
-    public void EditImage_refuses_upload_without_a_photo()
+    public void EditImage_refuses_upload_without_a_photo_or_a_user_or_of_a_broken_file()
     {
         SignIn("5321000003");
         var cut = Render<_EditImage>();
@@ -240,6 +272,21 @@ public class StoreRuleTests : StoreTest
         Assert.Empty(cut.FindAll("img.sf-image-editor-image"));
         Click(cut, "Yükle");
         cut.WaitForAssertion(() => Assert.Contains("Fotoğraf Yok. Kamera ile çekin ya da galeriden yükleyin.", Alerts()), Wait);
+        Assert.Empty(Locked(s => s.Pictures.Where(p => p.UserId == "5f2b7c1e-0a41-4d3b-9c61-1a2b3c4d5e03").ToList()));
+
+        var broken = Path.Combine(Directory.CreateTempSubdirectory("t4-").FullName, "bozuk.jpg");
+        File.WriteAllText(broken, "bozuk");
+        SecureStorage.Default.Remove("UserData");
+        foreach (var photo in new Action[] { () => Environment.SetEnvironmentVariable("GARDANOR_PHOTO", broken), () => Photo(400, 300) })
+        {
+            var shown = cut.FindAll("img.sf-image-editor-image").Select(i => i.GetAttribute("src")).SingleOrDefault();
+            photo();
+            Click(cut, "Fotoğraf Seçin");
+            cut.WaitForAssertion(() => Assert.NotEqual(shown, cut.Find("img.sf-image-editor-image").GetAttribute("src")), Wait);
+            Click(cut, "Yükle");
+            cut.WaitForAssertion(() => Assert.Equal("Fotoğraf Yüklenemedi ", Alerts().Last()), Wait);
+            Loaded(cut);
+        }
         Assert.Empty(Locked(s => s.Pictures.Where(p => p.UserId == "5f2b7c1e-0a41-4d3b-9c61-1a2b3c4d5e03").ToList()));
     }
 
