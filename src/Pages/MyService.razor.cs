@@ -84,9 +84,13 @@ namespace Gardanor.Mobile.Pages
                 {
                     AltKategoriler = JsonConvert.DeserializeObject<List<AltKategori>>(Convert.ToString(altKategoriResponse.Result));
                 }
+                else
+                {
+                    // A failed request leaves no rows, so the previous category's list is not
+                    // shown under the new one.
+                    AltKategoriler = new List<AltKategori>();
+                }
 
-                // If this request fails, AltKategoriler keeps the previous category's list, and
-                // the loop below rebuilds rows from it.
                 if (AltKategoriler != null && AltKategoriler.Count() > 0)
                 {
                     // The user's sub-services are fetched only when the category has any, and only
