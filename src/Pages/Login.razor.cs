@@ -253,9 +253,20 @@ namespace Gardanor.Mobile.Pages
             }
             catch (Exception ex)
             {
-                // Errors are only reported to App Center. The spinner class is not cleared here,
-                // so after a throw the spinner stays as it was.
+                // A request that fails (no network, timeout) is reported to App Center and told
+                // to the user as the server not answering, and the spinner is cleared.
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                await Swal.FireAsync(new SweetAlertOptions
+                {
+                    Title = "Hata !",
+                    Text = "Server Yanıt Vermiyor!",
+                    Icon = SweetAlertIcon.Info,
+                    Toast = true,
+                    ConfirmButtonColor = "#053828",
+                    ConfirmButtonText = "Tamam"
+                });
+                _spinnerClass = "";
+                StateHasChanged();
             }
         }
         /// <summary>
@@ -266,9 +277,8 @@ namespace Gardanor.Mobile.Pages
         {
             try
             {
-                // This clears the spinner class rather than setting it, so no spinner is shown
-                // while the check runs.
-                _spinnerClass = "";
+                // The spinner is drawn at once, so it shows while the check runs.
+                _spinnerClass = "spinner-border spinner-border-sm";
                 StateHasChanged();
                 var result = await _identityService.RegisterLoginStep2(Input);
                 if (result.Success)
@@ -295,6 +305,17 @@ namespace Gardanor.Mobile.Pages
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                await Swal.FireAsync(new SweetAlertOptions
+                {
+                    Title = "Hata !",
+                    Text = "Server Yanıt Vermiyor!",
+                    Icon = SweetAlertIcon.Info,
+                    Toast = true,
+                    ConfirmButtonColor = "#053828",
+                    ConfirmButtonText = "Tamam"
+                });
+                _spinnerClass = "";
+                StateHasChanged();
             }
         }
     }

@@ -333,8 +333,7 @@ namespace Gardanor.Mobile.Pages
 
         private string ErrorMessage { get; set; } = "";
         /// <summary>
-        /// Empty means no spinner. Every exit path of both handlers except the catch blocks resets
-        /// it to empty.
+        /// Empty means no spinner. Every exit path of both handlers resets it to empty.
         /// </summary>
         private string _spinnerClass = "";
         /// <summary>
@@ -348,7 +347,7 @@ namespace Gardanor.Mobile.Pages
             {
                 // Model.Gsm must be exactly 10 characters and start with "5", for example
                 // "5321234567". If Gsm is empty, Substring throws before the length test runs. The
-                // catch below then only records it, so no alert is shown.
+                // catch below then records it and shows its toast.
                 string Test = Model.Gsm.Substring(0, 1);
                 if (Model.Gsm.Length != 10 || Test != "5")
                 {
@@ -466,10 +465,20 @@ namespace Gardanor.Mobile.Pages
             }
             catch (Exception ex)
             {
-                // Every failure in this method ends here and is only reported to App Center. The
-                // user sees no message, and _spinnerClass keeps whatever value it had when the
-                // exception was thrown.
+                // Every failure in this method ends here. It is reported to App Center and told
+                // to the user as the server not answering, and the spinner is cleared.
                 Crashes.TrackError(ex);
+                await Swal.FireAsync(new SweetAlertOptions
+                {
+                    Title = "Hata !",
+                    Text = "Server Yanıt Vermiyor!",
+                    Icon = SweetAlertIcon.Error,
+                    Toast = true,
+                    ConfirmButtonColor = "#053828",
+                    ConfirmButtonText = "Tamam"
+                });
+                _spinnerClass = "";
+                this.StateHasChanged();
             }
         }
 
@@ -512,9 +521,20 @@ namespace Gardanor.Mobile.Pages
             }
             catch (Exception ex)
             {
-                // Exceptions from the service call are only tracked. The user gets no feedback and
-                // the spinner class stays set.
+                // Exceptions from the service call are tracked and told to the user as in
+                // SendRegister, and the spinner is cleared.
                 Crashes.TrackError(ex);
+                await Swal.FireAsync(new SweetAlertOptions
+                {
+                    Title = "Hata !",
+                    Text = "Server Yanıt Vermiyor!",
+                    Icon = SweetAlertIcon.Error,
+                    Toast = true,
+                    ConfirmButtonColor = "#053828",
+                    ConfirmButtonText = "Tamam"
+                });
+                _spinnerClass = "";
+                this.StateHasChanged();
             }
 
         }

@@ -97,8 +97,7 @@ namespace Gardanor.Mobile.Shared
 
 
                 // Role names are matched exactly, including case. Any other signed-in role sees
-                // only the profile item and no logout item, because both logout variants are
-                // rendered inside this branch.
+                // only the profile item and the logout item of the else branch below.
                 if (userData.Role == "Satici" || userData.Role == "Muhasebe" || userData.Role == "Sistem Yöneticisi")
                 {
                     __builder.AddMarkupContent(34, "<li class=\"nav-item\"><a class=\"nav-link nav4\" href=\"/MyServices\"><i class=\"fa-solid fa-ballot-check\" style=\"font-size: 25px;\"></i> Hizmetlerim</a></li>\r\n                                    ");
@@ -116,6 +115,10 @@ namespace Gardanor.Mobile.Shared
                         __builder.AddMarkupContent(40, "<li class=\"nav-item\"><a class=\"nav-link nav7\" href=\"/Logout\"><i class=\"fa-solid fa-right-from-bracket\"></i> Çıkış</a></li>");
                     }
                     
+                }
+                else
+                {
+                    __builder.AddMarkupContent(42, "<li class=\"nav-item\"><a class=\"nav-link nav7\" href=\"/Logout\"><i class=\"fa-solid fa-right-from-bracket\"></i> Çıkış</a></li>");
                 }
 
             }
@@ -202,7 +205,7 @@ namespace Gardanor.Mobile.Shared
                 }
 
                 // Runs whether or not the session check succeeded, using the stored user id and
-                // access token.
+                // access token (the refreshed one once ValidateIdentity has renewed it).
                 ResponseDto? response = await _MuhasebeService.Get_BekleyenOdeme<ResponseDto>(userData.UserId, userData.AccessToken);
                 if (response != null && response.IsSuccess)
                 {
@@ -263,6 +266,9 @@ namespace Gardanor.Mobile.Shared
                         });
                         if (responseDto.Success)
                         {
+                            // SD.UserData now holds the renewed pair, or the stored one the server
+                            // still accepts.
+                            this.userData = SD.UserData;
                             IsLoggedIn = true;
                             return true;
                         }

@@ -125,6 +125,11 @@ public class AccountJobTests : AccountTest
         var carrier = Render<NavMenu>();
         carrier.WaitForAssertion(() => Assert.NotNull(carrier.Find("a[href='/NakliyeAyar']")), Wait);
         Assert.Empty(carrier.FindAll("a[href='/NewSubscription']"));
+
+        SignIn("5551112233");
+        var buyer = Render<NavMenu>();
+        buyer.WaitForAssertion(() => Assert.NotNull(buyer.Find("a[href='/Logout']")), Wait);
+        Assert.Empty(buyer.FindAll("a[href='/MyServices']"));
     }
 
     [Fact]
@@ -210,6 +215,23 @@ public class AccountRuleTests : AccountTest
 
         Assert.Empty(cut.FindAll("input[data-mask='000-000']"));
         lock (Store.Gate) Assert.Null(Store.FindUserByGsm("5449998877"));
+
+        Environment.SetEnvironmentVariable("GARDANOR_LOCATION", Istanbul);
+        cut.Find("form").Submit();
+        cut.WaitForAssertion(() => cut.Find("input[data-mask='000-000']"), Wait);
+        Api.Dispose();
+        cut.Find("input[data-mask='000-000']").Change("123-456");
+        cut.Find("form").Submit();
+        cut.WaitForAssertion(() => Assert.Equal("Server Yanıt Vermiyor!", Alerts().Last()), Wait);
+        Assert.Empty(cut.FindAll(".spinner-border"));
+        var down = Render<Register>();
+        down.Find("input[data-mask]").Change("0 (544) 999-88-76");
+        down.FindAll("input[data-sf-standin='SfTextBox']")[0].Change("Ali");
+        down.FindAll("input[data-sf-standin='SfTextBox']")[1].Change("Veli");
+        down.Find("#kckkChkbx").Change(true);
+        down.Find("form").Submit();
+        down.WaitForAssertion(() => Assert.Equal(2, Alerts().Count(a => a == "Server Yanıt Vermiyor!")), Wait);
+        Assert.Empty(down.FindAll(".spinner-border"));
     }
 
     [Fact]
@@ -231,6 +253,16 @@ public class AccountRuleTests : AccountTest
         cut.WaitForAssertion(() => Assert.Contains("Doğrulama kodu hatalı.", Alerts()), Wait);
         Assert.Null(Stored());
         Assert.DoesNotContain("anasayfa", CurrentUri);
+
+        Api.Dispose();
+        cut.Find("form").Submit();
+        cut.WaitForAssertion(() => Assert.Equal("Server Yanıt Vermiyor!", Alerts().Last()), Wait);
+        Assert.Empty(cut.FindAll(".spinner-border"));
+        var down = Render<Login>();
+        down.Find("input[data-mask]").Change("0 (532) 100-00-01");
+        down.Find("form").Submit();
+        down.WaitForAssertion(() => Assert.Equal(2, Alerts().Count(a => a == "Server Yanıt Vermiyor!")), Wait);
+        Assert.Empty(down.FindAll(".spinner-border"));
     }
 
     [Fact]
@@ -287,6 +319,12 @@ public class AccountRuleTests : AccountTest
         var cut = Render<NavMenu>();
         cut.WaitForAssertion(() => Assert.NotNull(cut.Find("a[href='/MyServices']")), Wait);
         Assert.True(ValidForStandIn(Stored()!.AccessToken));
+        StoreSession("5321000006", Expired);
+        var badge = Render<NavMenu>();
+        badge.WaitForAssertion(() => Assert.Contains("(3) Ödeme", badge.Find("a[href='/NewSubscription']").TextContent), Wait);
+        StoreSession("5321000005", Expired);
+        var carrier = Render<NavMenu>();
+        carrier.WaitForAssertion(() => Assert.NotNull(carrier.Find("a[href='/NakliyeAyar']")), Wait);
 
         StoreSession("5321000002", Expired, knownRefresh: false);
         var refused = Render<NavMenu>();
