@@ -420,15 +420,16 @@ namespace Gardanor.Mobile.Pages
                 AddStringBinding(builder, 160, DogumTarih, value => DogumTarih = value, () => DogumTarih);
                 builder.CloseComponent();
             }
-            // For "Tüzel Şirket" the number is always editable and never needs ID verification.
-            // For other types it is locked once verified.
+            // For "Tüzel Şirket" the number is always editable and never needs ID verification,
+            // so a number typed there counts as unverified. For other types it is locked once
+            // verified.
             if (Cari.CariTipi == "Tüzel Şirket")
             {
                 builder.AddMarkupContent(163, "<span class=\" text-white\">Vergi No / TC No</span>");
                 builder.OpenComponent<SfTextBox>(164);
                 builder.AddAttribute(165, "class", "w-100  py-3 ");
                 builder.AddAttribute(166, "Enabled", true);
-                AddStringBinding(builder, 167, Cari.CariVergiNo, value => Cari.CariVergiNo = value, () => Cari.CariVergiNo);
+                AddStringBinding(builder, 167, Cari.CariVergiNo, value => { Cari.CariVergiNo = value; TcDogrulanmadi = true; }, () => Cari.CariVergiNo);
                 builder.CloseComponent();
                 AddValidationMessage(builder, 171, () => Cari.CariVergiNo);
             }
@@ -659,10 +660,11 @@ namespace Gardanor.Mobile.Pages
                                 ShowVergiDairesi = true;
                             }
                             Cari = jsonCari;
-                            // An ID counts as verified whenever a tax/ID number is already stored.
-                            // An empty number means verification is still needed, which unlocks
-                            // the name and ID fields.
-                            if (string.IsNullOrWhiteSpace(Cari.CariVergiNo))
+                            // A stored tax/ID number counts as verified unless it was saved under
+                            // "Tüzel Şirket", which needs no ID check. An empty or such a number
+                            // means verification is still needed, which unlocks the name and ID
+                            // fields.
+                            if (string.IsNullOrWhiteSpace(Cari.CariVergiNo) || Cari.CariTipi == "Tüzel Şirket")
                             {
                                 TcDogrulanmadi = true;
                             }
@@ -792,21 +794,27 @@ namespace Gardanor.Mobile.Pages
         {
             try
             {
-                IsLoading = false;
+                IsLoading = true;
                 StateHasChanged();
-                // The value sent is isChecked, which the two-way binding may already have set to
-                // the new state. isChecked is changed again only after a successful response.
-                Cari.IsCariHizmetAktif = isChecked;
+                // The value sent is the switch's new state. isChecked takes it after a successful
+                // response and goes back to the old state otherwise.
+                Cari.IsCariHizmetAktif = args.Checked;
                 var resp = await _MuhasebeService.UpdateCari<ResponseDto>(Cari, userData.AccessToken);
-                if (resp.IsSuccess)
+                if (resp != null && resp.IsSuccess)
                 {
                     isChecked = args.Checked;
+                }
+                else
+                {
+                    isChecked = !args.Checked;
                 }
                 IsLoading = false;
                 StateHasChanged();
             }
             catch (Exception ex)
             {
+                IsLoading = false;
+                StateHasChanged();
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
 
             }
@@ -838,12 +846,13 @@ namespace Gardanor.Mobile.Pages
                 {
                     IsLoading = true;
                     StateHasChanged();
-                    ResponseDto resp = await _MuhasebeService.CheckTcKimlikNo<ResponseDto>(new TcKimlikNoDto()
+                    // A number that is not all digits fails the check without a request.
+                    ResponseDto resp = !long.TryParse(Cari.CariVergiNo, out long tcNo) ? null : await _MuhasebeService.CheckTcKimlikNo<ResponseDto>(new TcKimlikNoDto()
                     {
                         Ad = Cari.Ad,
                         Soyad = Cari.Soyad,
                         DogumYil = Convert.ToInt32(DogumTarih),
-                        TCNo = long.Parse(Cari.CariVergiNo)
+                        TCNo = tcNo
                     });
                     if (resp != null && resp.IsSuccess)
                     {
@@ -993,10 +1002,24 @@ namespace Gardanor.Mobile.Pages
                             SD.UserData = userData;
                         }
                     }
+                    else
+                    {
+                        // A refused or unanswered update keeps the user on the form.
+                        IsLoading = false;
+                        StateHasChanged();
+                        await Swal.FireAsync(new SweetAlertOptions
+                        {
+                            Title = "Hata !",
+                            Text = $"Profil Kaydedilemedi. !",
+                            Icon = SweetAlertIcon.Error,
+                            Toast = true,
+                            ConfirmButtonColor = "#006633",
+                            ConfirmButtonText = "Tamam"
+                        });
+                        return;
+                    }
                     IsLoading = false;
                     StateHasChanged();
-                    // The success message and navigation also run when the update response fails
-                    // or is null, as long as no exception is thrown.
                     await Swal.FireAsync(new SweetAlertOptions
                     {
                         Title = "Tebrikler !",
@@ -1027,13 +1050,14 @@ namespace Gardanor.Mobile.Pages
             {
                 IsLoading = true;
                 StateHasChanged();
-                // The flags are set before the call and are not rolled back on failure. The next
-                // render therefore shows the billing form even if the server refused.
+                // The flags are set before the call and rolled back when the server refuses or does
+                // not answer, so the billing form shows only for a stored activation.
+                bool hizmetAktif = Cari.IsCariHizmetAktif;
                 Cari.IsProfilCari = true;
                 Cari.IsCariHizmetAktif = true;
                 isChecked = true;
                 var resp =  await _MuhasebeService.UpdateCari<ResponseDto>(Cari, userData.AccessToken);
-                if(resp.IsSuccess)
+                if (resp != null && resp.IsSuccess)
                 {
                     var jsonData = Task.Run(async () =>
                     {
@@ -1047,6 +1071,22 @@ namespace Gardanor.Mobile.Pages
                         await SecureStorage.SetAsync("UserData", jsonNewData);
                         SD.UserData = userData;
                     }
+                }
+                else
+                {
+                    Cari.IsProfilCari = false;
+                    isChecked = Cari.IsCariHizmetAktif = hizmetAktif;
+                    IsLoading = false;
+                    StateHasChanged();
+                    await Swal.FireAsync(new SweetAlertOptions
+                    {
+                        Title = "Hata !",
+                        Text = $"Profil Kaydedilemedi. !",
+                        Icon = SweetAlertIcon.Error,
+                        Toast = true,
+                        ConfirmButtonColor = "#006633",
+                        ConfirmButtonText = "Tamam"
+                    });
                 }
                 IsLoading = false;
                 StateHasChanged();
@@ -1064,13 +1104,15 @@ namespace Gardanor.Mobile.Pages
         /// </summary>
         private async Task OnChangeIl(ChangeEventArgs<string, string> args)
         {
+            // A district and neighbourhood of the old province do not belong to the new one.
+            Cari.CariIlce = null;
+            Cari.CariMahalle = null;
             var getIlcelerResp = await _PttService.GetIlcelerByIlAdi<ResponseDto>(Cari.CariIl, userData.AccessToken);
             if (getIlcelerResp != null && getIlcelerResp.IsSuccess)
             {
                 Ilceler = JsonConvert.DeserializeObject<List<string>>(Convert.ToString(getIlcelerResp.Result));
                 EnableIlce = true;
-                // The old district and neighbourhood values stay in Cari. Only the dropdown
-                // enablement changes here.
+                // The neighbourhood list stays disabled until a district is picked again.
                 EnableMahalle = false;
             }
         }

@@ -229,6 +229,45 @@ public class ProfileJobTests : AppTest
         Assert.DoesNotContain("Dogrulandı", cut.Markup);
         Assert.DoesNotContain("/MyServices", CurrentUri);
         lock (Store.Gate) Assert.Null(Store.Users.Single(u => u.Id == user.UserId).Cari.CariVergiNo);
+
+        Field(cut, "Vergi No / TC No").Change("1234567895O");
+        Verify(cut, 5);
+        Assert.Equal("Ad, Soyad, TC. Kimlik No ve Doğum Tarihini Kontrol Edin.", Alerts()[4]);
+        Field(cut, "Şirket Türü").Change("Tüzel Şirket");
+        Field(cut, "İl").Change("İstanbul");
+        cut.WaitForAssertion(() => Assert.Contains("Kadıköy", Field(cut, "İlçe").TextContent), Wait);
+        Field(cut, "İlçe").Change("Kadıköy");
+        Field(cut, "İl").Change("Ankara");
+        cut.WaitForAssertion(() => Assert.Contains("Çankaya", Field(cut, "İlçe").TextContent), Wait);
+        GardaNor.Api.StoredUser stored;
+        lock (Store.Gate) Store.Users.Remove(stored = Store.FindUser(user.UserId)!);
+        cut.Find("form").Submit();
+        cut.WaitForAssertion(() => Assert.Equal("Profil Kaydedilemedi. !", Alerts()[5]), Wait);
+        Assert.DoesNotContain("/MyServices", CurrentUri);
+        var refused = Render<Pages.ProfilGuncelle>();
+        refused.WaitForAssertion(() => Assert.Contains("none", refused.Find(".loading-overlay").GetAttribute("style")), Wait);
+        refused.Find("button.btn-warning").Click();
+        refused.WaitForAssertion(() => Assert.Equal("Profil Kaydedilemedi. !", Alerts()[6]), Wait);
+        Assert.DoesNotContain("Fatura Bilgileri", refused.Markup);
+        lock (Store.Gate) Store.Users.Add(stored);
+        cut.Find("form").Submit();
+        cut.WaitForAssertion(() => Assert.EndsWith("/MyServices", CurrentUri), Wait);
+        lock (Store.Gate) Assert.Equal(("Ankara", null), (stored.Cari.CariIl, stored.Cari.CariIlce));
+
+        SignIn("5321000003");
+        var company = Render<Pages.ProfilGuncelle>();
+        company.WaitForAssertion(() => Assert.Contains("Fatura Bilgileri", company.Markup), Wait);
+        Field(company, "Şirket Türü").Change("Şahıs Şirketi");
+        company.WaitForAssertion(() => Assert.Contains("TC Kimlik No Doğrula", company.Markup), Wait);
+        Assert.DoesNotContain("Dogrulandı", company.Markup);
+        Field(company, "Doğum Yılınız").Change("1990");
+        Field(company, "Vergi No / TC No").Change("12345678950");
+        Verify(company, 9);
+        Assert.Contains("Dogrulandı", company.Markup);
+        Field(company, "Şirket Türü").Change("Tüzel Şirket");
+        Field(company, "Vergi No / TC No").Change("1234567890");
+        Field(company, "Şirket Türü").Change("Şahıs Şirketi");
+        company.WaitForAssertion(() => Assert.Contains("TC Kimlik No Doğrula", company.Markup), Wait);
     }
 
     [Fact]
