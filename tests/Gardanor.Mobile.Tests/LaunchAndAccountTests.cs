@@ -222,16 +222,22 @@ public class AccountRuleTests : AccountTest
         Api.Dispose();
         cut.Find("input[data-mask='000-000']").Change("123-456");
         cut.Find("form").Submit();
-        cut.WaitForAssertion(() => Assert.Equal("Server Yanıt Vermiyor!", Alerts().Last()), Wait);
-        Assert.Empty(cut.FindAll(".spinner-border"));
+        cut.WaitForAssertion(() =>
+        {
+            Assert.Equal("Server Yanıt Vermiyor!", Alerts().Last());
+            Assert.Empty(cut.FindAll(".spinner-border"));
+        }, Wait);
         var down = Render<Register>();
         down.Find("input[data-mask]").Change("0 (544) 999-88-76");
         down.FindAll("input[data-sf-standin='SfTextBox']")[0].Change("Ali");
         down.FindAll("input[data-sf-standin='SfTextBox']")[1].Change("Veli");
         down.Find("#kckkChkbx").Change(true);
         down.Find("form").Submit();
-        down.WaitForAssertion(() => Assert.Equal(2, Alerts().Count(a => a == "Server Yanıt Vermiyor!")), Wait);
-        Assert.Empty(down.FindAll(".spinner-border"));
+        down.WaitForAssertion(() =>
+        {
+            Assert.Equal(2, Alerts().Count(a => a == "Server Yanıt Vermiyor!"));
+            Assert.Empty(down.FindAll(".spinner-border"));
+        }, Wait);
     }
 
     [Fact]
@@ -256,13 +262,19 @@ public class AccountRuleTests : AccountTest
 
         Api.Dispose();
         cut.Find("form").Submit();
-        cut.WaitForAssertion(() => Assert.Equal("Server Yanıt Vermiyor!", Alerts().Last()), Wait);
-        Assert.Empty(cut.FindAll(".spinner-border"));
+        cut.WaitForAssertion(() =>
+        {
+            Assert.Equal("Server Yanıt Vermiyor!", Alerts().Last());
+            Assert.Empty(cut.FindAll(".spinner-border"));
+        }, Wait);
         var down = Render<Login>();
         down.Find("input[data-mask]").Change("0 (532) 100-00-01");
         down.Find("form").Submit();
-        down.WaitForAssertion(() => Assert.Equal(2, Alerts().Count(a => a == "Server Yanıt Vermiyor!")), Wait);
-        Assert.Empty(down.FindAll(".spinner-border"));
+        down.WaitForAssertion(() =>
+        {
+            Assert.Equal(2, Alerts().Count(a => a == "Server Yanıt Vermiyor!"));
+            Assert.Empty(down.FindAll(".spinner-border"));
+        }, Wait);
     }
 
     [Fact]
