@@ -1,173 +1,31 @@
-#pragma warning disable 1591
+using CurrieTechnologies.Razor.SweetAlert2;
+using GardaNor.DAL.Dto.Responses;
+using GardaNor.DAL.Models;
+using Gardanor.Mobile.Helpers;
+using Gardanor.Mobile.Services.IServices;
+using Microsoft.AppCenter.Crashes;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+using Newtonsoft.Json;
+using Syncfusion.Blazor;
+using Syncfusion.Blazor.Buttons;
+using Syncfusion.Blazor.DropDowns;
+using Syncfusion.Blazor.ProgressBar;
+using System.Linq.Expressions;
 
 namespace Gardanor.Mobile.Pages
 {
-    #line default
-    using System;
-    using System.Collections.Generic;
-    using System.Linq;
-    using System.Threading.Tasks;
-    using Microsoft.AspNetCore.Components;
-#nullable restore
-#line 1 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using System.Net.Http;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 2 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using System.Net.Http.Json;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 3 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Microsoft.AspNetCore.Components.Forms;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 4 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Microsoft.AspNetCore.Components.Routing;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 5 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Microsoft.AspNetCore.Components.Web;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 6 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Microsoft.JSInterop;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 7 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using System.Linq.Expressions;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 8 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Syncfusion.Blazor;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 9 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Syncfusion.Blazor.DropDowns;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 10 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Syncfusion.Blazor.Inputs;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 11 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 12 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Syncfusion.Blazor.Buttons;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 13 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Microsoft.AspNetCore.Components.Web.Virtualization;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 14 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using CurrieTechnologies.Razor.SweetAlert2;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 15 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 16 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Syncfusion.Blazor.ImageEditor;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 17 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Syncfusion.Blazor.ProgressBar;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 18 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-using Syncfusion.Blazor.Navigations;
-
-#line default
-#line hidden
-#nullable disable
-#nullable restore
-#line 19 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\_Imports.razor"
-
-#line default
-#line hidden
-#nullable disable
-    using global::GardaNor.DAL.Dto.Responses;
-    using global::GardaNor.DAL.Models;
-    using global::Gardanor.Mobile.Helpers;
-    using global::Gardanor.Mobile.Services.IServices;
-    using global::Microsoft.AppCenter.Crashes;
-    using global::Microsoft.AspNetCore.Components;
-    using global::Microsoft.JSInterop;
-    using global::Newtonsoft.Json;
-    using global::Syncfusion.Blazor.Buttons;
-    using global::Syncfusion.Blazor.DropDowns;
-    using global::Syncfusion.Blazor.ProgressBar;
-    using global::System;
-    using global::System.Collections.Generic;
-    using global::System.Linq;
-    using global::System.Linq.Expressions;
-    using global::System.Net.Http;
-    using global::System.Net.Http.Json;
-    using global::System.Threading.Tasks;
-    using global::CurrieTechnologies.Razor.SweetAlert2;
-    [global::Microsoft.AspNetCore.Components.RouteAttribute("/NakliyeAyar")]
-    public class NakliyeAyar : Microsoft.AspNetCore.Components.ComponentBase
+    [Route("/NakliyeAyar")]
+    public class NakliyeAyar : ComponentBase
     {
-        #pragma warning disable 1998
         /// <summary>
         /// Builds the page. The dial and route fields appear only while the service switch is on
         /// and a store record is loaded. The loading overlay is always present, and IsLoading only
         /// toggles whether it shows. Blazor's diffing depends on the sequence numbers passed to the
         /// builder, so they must stay fixed constants.
         /// </summary>
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
             __builder.OpenElement(0, "section");
             __builder.AddAttribute(1, "class", "d-flex flex-column position-relative py-4 py-xl-5");
@@ -188,206 +46,72 @@ using Syncfusion.Blazor.Navigations;
             __builder.AddMarkupContent(16, "<div class=\"col-8 text-start text-warning\">\r\n                                Hizmet Durum\r\n                            </div>\r\n                            ");
             __builder.OpenElement(17, "div");
             __builder.AddAttribute(18, "class", "col-4 text-end ");
-            __builder.OpenComponent<Syncfusion.Blazor.Buttons.SfSwitch<bool>>(19);
-            __builder.AddComponentParameter(20, "OffLabel", (object)"Kapalı");
-            __builder.AddComponentParameter(21, "OnLabel", (object)"Açık");
+            __builder.OpenComponent<SfSwitch<bool>>(19);
+            __builder.AddComponentParameter(20, "OffLabel", "Kapalı");
+            __builder.AddComponentParameter(21, "OnLabel", "Açık");
             // The switch calls ChangeServisDurum on every flip, and the two-way Checked binding
             // below sets IsTasimaServisAktif as well. Both write the same value, so their order
             // does not matter.
-            __builder.AddComponentParameter(22, "ValueChange", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Syncfusion.Blazor.Buttons.ChangeEventArgs<System.Boolean>>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Syncfusion.Blazor.Buttons.ChangeEventArgs<System.Boolean>>(this, new System.Func<Syncfusion.Blazor.Buttons.ChangeEventArgs<System.Boolean>, System.Threading.Tasks.Task>(this.ChangeServisDurum))));
+            __builder.AddComponentParameter(22, "ValueChange", EventCallback.Factory.Create<ChangeEventArgs<bool>>(this, ChangeServisDurum));
             // custom-iOS is styled by the inline style block at the end of the page, so renaming
             // it here means renaming it there too.
-            __builder.AddComponentParameter(23, "CssClass", (object)"custom-iOS");
-            __builder.AddComponentParameter(24, "Checked", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(
-#nullable restore
-#line 27 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                                                                                                      IsTasimaServisAktif
-
-#line default
-#line hidden
-#nullable disable
-            ));
-            __builder.AddComponentParameter(25, "CheckedChanged", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Boolean>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Boolean>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => IsTasimaServisAktif = __value, 
-#nullable restore
-#line 27 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                                                                                                      IsTasimaServisAktif
-
-#line default
-#line hidden
-#nullable disable
-            ))));
-            __builder.AddComponentParameter(26, "CheckedExpression", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.Boolean>>>(() => IsTasimaServisAktif));
+            __builder.AddComponentParameter(23, "CssClass", "custom-iOS");
+            __builder.AddComponentParameter(24, "Checked", IsTasimaServisAktif);
+            __builder.AddComponentParameter(25, "CheckedChanged", EventCallback.Factory.Create<bool>(this, __value => IsTasimaServisAktif = __value));
+            __builder.AddComponentParameter(26, "CheckedExpression", (Expression<Func<bool>>)(() => IsTasimaServisAktif));
             __builder.CloseComponent();
             __builder.CloseElement();
             __builder.CloseElement();
             __builder.AddMarkupContent(27, "\r\n\r\n                        <hr>\r\n                        ");
             __builder.OpenElement(28, "div");
             __builder.AddAttribute(29, "class", "row  px-2 py-1 mb-3 text-center");
-#nullable restore
-#line 29 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                       // Everything up to the matching brace renders only when the service is on.
-                       // Magazam starts as an empty Magaza, so it is null only if deserialization
-                       // returned null.
-                       if (IsTasimaServisAktif && Magazam != null)
-                        {
-
-#line default
-#line hidden
-#nullable disable
+            // Everything up to the matching brace renders only when the service is on.
+            // Magazam starts as an empty Magaza, so it is null only if deserialization
+            // returned null.
+            if (IsTasimaServisAktif && Magazam != null)
+            {
                 __builder.OpenElement(30, "div");
                 __builder.AddAttribute(31, "class", "text-center");
                 __builder.AddMarkupContent(32, "<span class=\" text-white \">Kalan Süre</span>\r\n                                        ");
                 // The dial shows the percentage of the 48-hour listing window still left. It reads
                 // ProgressValue, which OnInitializedAsync works out and ChangeServisDurum resets
                 // to 100.
-                __builder.OpenComponent<Syncfusion.Blazor.ProgressBar.SfProgressBar>(33);
-                __builder.AddComponentParameter(34, "Type", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Syncfusion.Blazor.ProgressBar.ProgressType>(
-#nullable restore
-#line 32 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                 ProgressType.Circular
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddComponentParameter(35, "ProgressColor", (object)"Yellow");
+                __builder.OpenComponent<SfProgressBar>(33);
+                __builder.AddComponentParameter(34, "Type", ProgressType.Circular);
+                __builder.AddComponentParameter(35, "ProgressColor", "Yellow");
                 // With StartAngle 240 and EndAngle 120, the track is an open arc instead of a full
                 // ring.
-                __builder.AddComponentParameter(36, "StartAngle", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(
-#nullable restore
-#line 34 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                        240
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddComponentParameter(37, "EndAngle", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(
-#nullable restore
-#line 35 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                      120
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddComponentParameter(38, "Width", (object)"125px");
-                __builder.AddComponentParameter(39, "Height", (object)"125px");
-                __builder.AddComponentParameter(40, "Value", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Double>(
-#nullable restore
-#line 37 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                        ProgressValue
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddComponentParameter(41, "TrackThickness", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Double>(
-#nullable restore
-#line 39 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                            10
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddComponentParameter(42, "ProgressThickness", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Double>(
-#nullable restore
-#line 40 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                               10
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddComponentParameter(43, "CornerRadius", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Syncfusion.Blazor.ProgressBar.CornerType>(
-#nullable restore
-#line 41 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                  CornerType.Round
-
-#line default
-#line hidden
-#nullable disable
-                ));
+                __builder.AddComponentParameter(36, "StartAngle", 240);
+                __builder.AddComponentParameter(37, "EndAngle", 120);
+                __builder.AddComponentParameter(38, "Width", "125px");
+                __builder.AddComponentParameter(39, "Height", "125px");
+                __builder.AddComponentParameter(40, "Value", (double)ProgressValue);
+                __builder.AddComponentParameter(41, "TrackThickness", 10d);
+                __builder.AddComponentParameter(42, "ProgressThickness", 10d);
+                __builder.AddComponentParameter(43, "CornerRadius", CornerType.Round);
                 // Minimum 0 and Maximum 100 match the percentage scale that ProgressValue is
                 // computed on.
-                __builder.AddComponentParameter(44, "Minimum", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Double>(
-#nullable restore
-#line 42 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                       0
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddComponentParameter(45, "Maximum", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Double>(
-#nullable restore
-#line 43 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                       100
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddComponentParameter(46, "Theme", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Syncfusion.Blazor.Theme>(
-#nullable restore
-#line 44 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                       Theme.Bootstrap5
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddAttribute(47, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-                    __builder2.OpenComponent<Syncfusion.Blazor.ProgressBar.ProgressBarAnimation>(48);
-                    __builder2.AddComponentParameter(49, "Enable", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(
-#nullable restore
-#line 47 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                 true
-
-#line default
-#line hidden
-#nullable disable
-                    ));
-                    __builder2.AddComponentParameter(50, "Duration", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(
-#nullable restore
-#line 47 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                               2000
-
-#line default
-#line hidden
-#nullable disable
-                    ));
-                    __builder2.AddComponentParameter(51, "Delay", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(
-#nullable restore
-#line 47 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                                           0
-
-#line default
-#line hidden
-#nullable disable
-                    ));
+                __builder.AddComponentParameter(44, "Minimum", 0d);
+                __builder.AddComponentParameter(45, "Maximum", 100d);
+                __builder.AddComponentParameter(46, "Theme", Theme.Bootstrap5);
+                __builder.AddAttribute(47, "ChildContent", (RenderFragment)((__builder2) => {
+                    __builder2.OpenComponent<ProgressBarAnimation>(48);
+                    __builder2.AddComponentParameter(49, "Enable", true);
+                    __builder2.AddComponentParameter(50, "Duration", 2000);
+                    __builder2.AddComponentParameter(51, "Delay", 0);
                     __builder2.CloseComponent();
                     __builder2.AddMarkupContent(52, "\r\n                                            ");
-                    __builder2.OpenComponent<Syncfusion.Blazor.ProgressBar.ProgressBarAnnotations>(53);
-                    __builder2.AddAttribute(54, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                        __builder3.OpenComponent<Syncfusion.Blazor.ProgressBar.ProgressBarAnnotation>(55);
-                        __builder3.AddAttribute(56, "ContentTemplate", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
+                    __builder2.OpenComponent<ProgressBarAnnotations>(53);
+                    __builder2.AddAttribute(54, "ChildContent", (RenderFragment)((__builder3) => {
+                        __builder3.OpenComponent<ProgressBarAnnotation>(55);
+                        __builder3.AddAttribute(56, "ContentTemplate", (RenderFragment)((__builder4) => {
                             __builder4.OpenElement(57, "div");
                             __builder4.AddAttribute(58, "style", "font-size:24px;font-weight:bold;color:#FFF;");
                             __builder4.OpenElement(59, "span");
                             // The label prints the percent sign before the number, so 75 shows as
                             // "% 75".
                             __builder4.AddContent(60, " % ");
-                            __builder4.AddContent(61, 
-#nullable restore
-#line 51 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                   ProgressValue
-
-#line default
-#line hidden
-#nullable disable
-                            );
+                            __builder4.AddContent(61, ProgressValue);
                             __builder4.CloseElement();
                             __builder4.CloseElement();
                         }
@@ -398,16 +122,10 @@ using Syncfusion.Blazor.Navigations;
                     __builder2.CloseComponent();
                 }
                 ));
-                // ProObj1 is assigned only while this block is rendered, so it holds no reference
+                // ProgressDial is assigned only while this block is rendered, so it holds no reference
                 // while the service is off.
                 __builder.AddComponentReferenceCapture(62, (__value) => {
-#nullable restore
-#line 30 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                           ProObj1 = (Syncfusion.Blazor.ProgressBar.SfProgressBar)__value;
-
-#line default
-#line hidden
-#nullable disable
+                    ProgressDial = (SfProgressBar)__value;
                 }
                 );
                 __builder.CloseComponent();
@@ -416,39 +134,15 @@ using Syncfusion.Blazor.Navigations;
                 __builder.OpenElement(64, "div");
                 __builder.AddAttribute(65, "class", "row mb-3");
                 __builder.AddMarkupContent(66, "<span class=\" text-white \">Nereden?</span>\r\n                                        ");
-                __builder.OpenComponent<Syncfusion.Blazor.DropDowns.SfDropDownList<System.String, System.String>>(67);
-                __builder.AddComponentParameter(68, "PopupHeight", (object)"230px");
-                __builder.AddComponentParameter(69, "Placeholder", (object)"Kalkış Şehir");
+                __builder.OpenComponent<SfDropDownList<string, string>>(67);
+                __builder.AddComponentParameter(68, "PopupHeight", "230px");
+                __builder.AddComponentParameter(69, "Placeholder", "Kalkış Şehir");
                 // Iller stays null until the province list loads, and until then the list has
                 // nothing to pick from.
-                __builder.AddComponentParameter(70, "DataSource", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.IEnumerable<System.String>>(
-#nullable restore
-#line 53 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                              Iller
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddComponentParameter(71, "Value", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(
-#nullable restore
-#line 53 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                                                                                            Magazam.KalkisSehir
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddComponentParameter(72, "ValueChanged", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.String>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Magazam.KalkisSehir = __value, 
-#nullable restore
-#line 53 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                                                                                            Magazam.KalkisSehir
-
-#line default
-#line hidden
-#nullable disable
-                ))));
-                __builder.AddComponentParameter(73, "ValueExpression", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.String>>>(() => Magazam.KalkisSehir));
+                __builder.AddComponentParameter(70, "DataSource", Iller);
+                __builder.AddComponentParameter(71, "Value", Magazam.KalkisSehir);
+                __builder.AddComponentParameter(72, "ValueChanged", EventCallback.Factory.Create<string>(this, __value => Magazam.KalkisSehir = __value));
+                __builder.AddComponentParameter(73, "ValueExpression", (Expression<Func<string>>)(() => Magazam.KalkisSehir));
                 __builder.CloseComponent();
                 __builder.CloseElement();
                 __builder.AddMarkupContent(74, "\r\n                                    ");
@@ -457,75 +151,19 @@ using Syncfusion.Blazor.Navigations;
                 __builder.AddMarkupContent(77, "<span class=\" text-white \">Uğrayacağınız Şehirler (Varsa)</span>\r\n                                        ");
                 // Stopovers are bound to Magazam.AraSehirler as one string. The save step treats
                 // that string as comma-separated names when it counts and checks them.
-                __Blazor.Gardanor.Mobile.Pages.NakliyeAyar.TypeInference.CreateSfMultiSelect_0<string, string>(__builder, 78, 79, 
-#nullable restore
-#line 55 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                             VisualMode.CheckBox
-
-#line default
-#line hidden
-#nullable disable
-                , 80, "Ara Durak Şehirler", 81, 
-#nullable restore
-#line 55 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                                        Iller
-
-#line default
-#line hidden
-#nullable disable
-                , 82, 
-#nullable restore
-#line 55 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                                                                                             Magazam.AraSehirler
-
-#line default
-#line hidden
-#nullable disable
-                , 83, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Magazam.AraSehirler = __value, 
-#nullable restore
-#line 55 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                                                                                             Magazam.AraSehirler
-
-#line default
-#line hidden
-#nullable disable
-                )), 84, () => Magazam.AraSehirler);
+                TypeInference.CreateSfMultiSelect<string, string>(__builder, 78, 79, VisualMode.CheckBox, 80, "Ara Durak Şehirler", 81, Iller, 82, Magazam.AraSehirler, 83, EventCallback.Factory.Create<string>(this, __value => Magazam.AraSehirler = __value), 84, () => Magazam.AraSehirler);
                 __builder.CloseElement();
                 __builder.AddMarkupContent(85, "\r\n                                    ");
                 __builder.OpenElement(86, "div");
                 __builder.AddAttribute(87, "class", "row mb-3");
                 __builder.AddMarkupContent(88, "<span class=\" text-white \">Nereye?</span>\r\n                                        ");
-                __builder.OpenComponent<Syncfusion.Blazor.DropDowns.SfDropDownList<System.String, System.String>>(89);
-                __builder.AddComponentParameter(90, "PopupHeight", (object)"230px");
-                __builder.AddComponentParameter(91, "Placeholder", (object)"Varış Şehir");
-                __builder.AddComponentParameter(92, "DataSource", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.IEnumerable<System.String>>(
-#nullable restore
-#line 57 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                              Iller
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddComponentParameter(93, "Value", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(
-#nullable restore
-#line 57 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                                                                                            Magazam.VarisSehir
-
-#line default
-#line hidden
-#nullable disable
-                ));
-                __builder.AddComponentParameter(94, "ValueChanged", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.String>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Magazam.VarisSehir = __value, 
-#nullable restore
-#line 57 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                                                                                            Magazam.VarisSehir
-
-#line default
-#line hidden
-#nullable disable
-                ))));
-                __builder.AddComponentParameter(95, "ValueExpression", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<System.Func<System.String>>>(() => Magazam.VarisSehir));
+                __builder.OpenComponent<SfDropDownList<string, string>>(89);
+                __builder.AddComponentParameter(90, "PopupHeight", "230px");
+                __builder.AddComponentParameter(91, "Placeholder", "Varış Şehir");
+                __builder.AddComponentParameter(92, "DataSource", Iller);
+                __builder.AddComponentParameter(93, "Value", Magazam.VarisSehir);
+                __builder.AddComponentParameter(94, "ValueChanged", EventCallback.Factory.Create<string>(this, __value => Magazam.VarisSehir = __value));
+                __builder.AddComponentParameter(95, "ValueExpression", (Expression<Func<string>>)(() => Magazam.VarisSehir));
                 __builder.CloseComponent();
                 __builder.CloseElement();
                 __builder.AddMarkupContent(96, "\r\n                                    ");
@@ -534,26 +172,12 @@ using Syncfusion.Blazor.Navigations;
                 __builder.OpenElement(99, "button");
                 // Saving goes through MagazaGuncelle, which validates the route before calling the
                 // backend.
-                __builder.AddAttribute(100, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, 
-#nullable restore
-#line 59 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                                 MagazaGuncelle
-
-#line default
-#line hidden
-#nullable disable
-                ));
+                __builder.AddAttribute(100, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, MagazaGuncelle));
                 __builder.AddAttribute(101, "class", "btn btn-success mt-2 d-block w-100 ");
                 __builder.AddMarkupContent(102, "\r\n                                            Kaydet\r\n                                        ");
                 __builder.CloseElement();
                 __builder.CloseElement();
-#nullable restore
-#line 61 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                        }
-
-#line default
-#line hidden
-#nullable disable
+            }
                 __builder.CloseElement();
                 __builder.CloseElement();
                 __builder.CloseElement();
@@ -566,29 +190,18 @@ using Syncfusion.Blazor.Navigations;
                 __builder.AddAttribute(105, "class", "loading-overlay");
                 // Only the display value changes with IsLoading. The very large z-index keeps the
                 // overlay above the Syncfusion popups while a request runs.
-                __builder.AddAttribute(106, "style", "display: " + (
-#nullable restore
-#line 67 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-                                                                                                        IsLoading ? "flex" : "none"
-
-#line default
-#line hidden
-#nullable disable
-                ) + "; z-index: 10000000;");
+                __builder.AddAttribute(106, "style", "display: " + (IsLoading ? "flex" : "none") + "; z-index: 10000000;");
                 __builder.AddMarkupContent(107, "<lottie-player src=\"/assets/gardanor_transparent.json\" background=\"Transparent\" speed=\"1\" style=\"width: 300px; height: 300px\" direction=\"1\" mode=\"normal\" loop autoplay></lottie-player>");
                 __builder.CloseElement();
                 __builder.AddMarkupContent(108, "\r\n\r\n\r\n\r\n\r\n");
                 __builder.AddMarkupContent(109, "<style>\r\n    .e-radio-wrapper.e-success .e-radio:checked + label::after { /* csslint allow: adjoining-classes */\r\n        background-color: #689f38;\r\n        color: #689f38;\r\n    }\r\n\r\n    .e-radio-wrapper.e-success .e-radio:checked:focus + label::after,\r\n    .e-radio-wrapper.e-success .e-radio:checked + label:hover::after { /* csslint allow: adjoining-classes */\r\n        background-color: #449d44;\r\n    }\r\n\r\n    .e-radio-wrapper.e-success .e-radio:checked + ::before {\r\n        border-color: #689f38;\r\n        background-color: #fff;\r\n    }\r\n\r\n    .e-radio-wrapper.e-success .e-radio:checked:focus + ::before,\r\n    .e-radio-wrapper.e-success .e-radio:checked + label:hover::before { /* csslint allow: adjoining-classes */\r\n        border-color: #449d44;\r\n    }\r\n\r\n    .e-radio-wrapper.e-success .e-radio + label:hover::before {\r\n        border-color: #b1afaf;\r\n    }\r\n\r\n    .e-radio-wrapper.e-info .e-radio:checked + label::after { /* csslint allow: adjoining-classes */\r\n        background-color: #2196f3;\r\n        color: #2196f3;\r\n    }\r\n\r\n    .e-radio-wrapper.e-info .e-radio:checked:focus + label::after,\r\n    .e-radio-wrapper.e-info .e-radio:checked + label:hover::after { /* csslint allow: adjoining-classes */\r\n        background-color: #0b7dda;\r\n    }\r\n\r\n    .e-radio-wrapper.e-info .e-radio:checked + label::before {\r\n        border-color: #2196f3;\r\n        background-color: #fff;\r\n    }\r\n\r\n    .e-radio-wrapper.e-info .e-radio:checked:focus + label::before,\r\n    .e-radio-wrapper.e-info .e-radio:checked + label:hover::before {\r\n        border-color: #0b7dda;\r\n    }\r\n\r\n    .e-radio-wrapper.e-info .e-radio + label:hover::before {\r\n        border-color: #b1afaf;\r\n    }\r\n\r\n    .e-radio-wrapper.e-warning .e-radio:checked + label::after { /* csslint allow: adjoining-classes */\r\n        background-color: #ef6c00;\r\n        color: #ef6c00;\r\n    }\r\n\r\n    .e-radio-wrapper.e-warning .e-radio:checked:focus + label::after,\r\n    .e-radio-wrapper.e-warning .e-radio:checked + label:hover::after { /* csslint allow: adjoining-classes */\r\n        background-color: #cc5c00;\r\n    }\r\n\r\n    .e-radio-wrapper.e-warning .e-radio:checked + label::before {\r\n        border-color: #ef6c00;\r\n        background-color: #fff;\r\n    }\r\n\r\n    .e-radio-wrapper.e-warning .e-radio:checked:focus + label::before,\r\n    .e-radio-wrapper.e-warning .e-radio:checked + label:hover::before {\r\n        border-color: #cc5c00;\r\n    }\r\n\r\n    .e-radio-wrapper.e-warning .e-radio + label:hover::before {\r\n        border-color: #b1afaf;\r\n    }\r\n\r\n    .e-radio-wrapper.e-danger .e-radio:checked + label::after { /* csslint allow: adjoining-classes */\r\n        background-color: #d84315;\r\n        color: #d84315;\r\n    }\r\n\r\n    .e-radio-wrapper.e-danger .e-radio:checked:focus + label::after,\r\n    .e-radio-wrapper.e-danger .e-radio:checked + label:hover::after { /* csslint allow: adjoining-classes */\r\n        background-color: #ba330a;\r\n    }\r\n\r\n    .e-radio-wrapper.e-danger .e-radio:checked + label::before {\r\n        border-color: #d84315;\r\n        background-color: #fff;\r\n    }\r\n\r\n    .e-radio-wrapper.e-danger .e-radio:checked:focus + label::before,\r\n    .e-radio-wrapper.e-danger .e-radio:checked + label:hover::before {\r\n        border-color: #ba330a;\r\n    }\r\n\r\n    .e-radio-wrapper.e-danger .e-radio + label:hover::before {\r\n        border-color: #b1afaf;\r\n    }\r\n\r\n    /* iOS Switch */\r\n    .e-switch-wrapper.custom-iOS .e-switch-inner.e-switch-active,\r\n    .e-switch-wrapper.custom-iOS:hover .e-switch-inner.e-switch-active .e-switch-on {\r\n        background-color: #66FF00;\r\n        border-color: #FFF;\r\n        margin-right: 40px;\r\n    }\r\n\r\n    .e-switch-wrapper.custom-iOS {\r\n        width: 85px;\r\n        height: 30px;\r\n    }\r\n\r\n        .e-switch-wrapper.custom-iOS .e-switch-handle {\r\n            width: 30px;\r\n            height: 30px;\r\n            background-color: #336600;\r\n        }\r\n\r\n            .e-switch-wrapper.custom-iOS .e-switch-handle.e-switch-active {\r\n                margin-left: -28px;\r\n                background-color: #66FF00;\r\n            }\r\n\r\n    .e-switch-inner {\r\n        background-color: #66FF00;\r\n        border-color: #FFF;\r\n    }\r\n\r\n</style>");
         }
-        #pragma warning restore 1998
-#nullable restore
-#line 75 "C:\Users\YOUR_PC NAME\Desktop\YAZILIM\Projeler\GardaNor\GardaNorApi\Gardanor\Gardanor.Mobile\Pages\NakliyeAyar.razor"
-      
+
     /// <summary>
     /// This holds the dial component reference captured during rendering. It is null whenever the
     /// dial is not on screen.
     /// </summary>
-    public SfProgressBar ProObj1;
+    public SfProgressBar ProgressDial;
 
     private bool IsLoggedIn { get; set; }
     private bool IsLoading { get; set; }
@@ -671,13 +284,13 @@ using Syncfusion.Blazor.Navigations;
                         // This is the elapsed time since activation. The current time is taken
                         // three hours ahead of UTC before the stored activation time is subtracted
                         // from it.
-                        TimeSpan differ1 = DateTime.UtcNow.AddHours(3) - Magazam.TasimaAktivasyonTarih.GetValueOrDefault();
+                        TimeSpan elapsed = DateTime.UtcNow.AddHours(3) - Magazam.TasimaAktivasyonTarih.GetValueOrDefault();
                         // This is always exactly 48 hours, because the same date appears on both
                         // sides. The ratio below is therefore elapsed time divided by 48 hours.
-                        TimeSpan differ2 = Magazam.TasimaAktivasyonTarih.GetValueOrDefault().AddHours(48) - Magazam.TasimaAktivasyonTarih.GetValueOrDefault();
+                        TimeSpan listingWindow = Magazam.TasimaAktivasyonTarih.GetValueOrDefault().AddHours(48) - Magazam.TasimaAktivasyonTarih.GetValueOrDefault();
                         // TimeSpan divided by TimeSpan gives a double. For example, 12 hours
                         // elapsed gives 12/48 = 0.25, which becomes 25.
-                        double value = (differ1 / differ2) * 100;
+                        double value = (elapsed / listingWindow) * 100;
                         // Banker's rounding applies here. 12.5 rounds to 12 and gives 88, while
                         // 13.5 rounds to 14 and gives 86. With 12 hours elapsed the dial shows 75.
                         ProgressValue = 100 - (int)Math.Round(value,0,MidpointRounding.ToEven);
@@ -900,14 +513,10 @@ using Syncfusion.Blazor.Navigations;
             StateHasChanged();
         }
     }
-#line default
-#line hidden
-#nullable disable
     }
 }
-namespace __Blazor.Gardanor.Mobile.Pages.NakliyeAyar
+namespace Gardanor.Mobile.Pages
 {
-    #line hidden
     /// <summary>
     /// Opens an SfMultiSelect with its two type arguments given explicitly, because the page passes
     /// string for both. Each argument comes with its own sequence number, so the caller's numbers
@@ -915,17 +524,16 @@ namespace __Blazor.Gardanor.Mobile.Pages.NakliyeAyar
     /// </summary>
     internal static class TypeInference
     {
-        public static void CreateSfMultiSelect_0<T, T2>(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder, int seq, int __seq0, global::Syncfusion.Blazor.DropDowns.VisualMode __arg0, int __seq1, global::System.String __arg1, int __seq2, global::System.Collections.Generic.IEnumerable<T2> __arg2, int __seq3, global::System.String __arg3, int __seq4, global::Microsoft.AspNetCore.Components.EventCallback<global::System.String> __arg4, int __seq5, global::System.Linq.Expressions.Expression<System.Func<System.String>> __arg5)
+        public static void CreateSfMultiSelect<TValue, TItem>(RenderTreeBuilder __builder, int sequence, int modeSequence, VisualMode mode, int placeholderSequence, string placeholder, int dataSourceSequence, IEnumerable<TItem> dataSource, int valueSequence, string value, int valueChangedSequence, EventCallback<string> valueChanged, int valueExpressionSequence, Expression<Func<string>> valueExpression)
         {
-        __builder.OpenComponent<global::Syncfusion.Blazor.DropDowns.SfMultiSelect<T, T2>>(seq);
-        __builder.AddComponentParameter(__seq0, "Mode", __arg0);
-        __builder.AddComponentParameter(__seq1, "Placeholder", __arg1);
-        __builder.AddComponentParameter(__seq2, "DataSource", __arg2);
-        __builder.AddComponentParameter(__seq3, "Value", __arg3);
-        __builder.AddComponentParameter(__seq4, "ValueChanged", __arg4);
-        __builder.AddComponentParameter(__seq5, "ValueExpression", __arg5);
-        __builder.CloseComponent();
+            __builder.OpenComponent<SfMultiSelect<TValue, TItem>>(sequence);
+            __builder.AddComponentParameter(modeSequence, "Mode", mode);
+            __builder.AddComponentParameter(placeholderSequence, "Placeholder", placeholder);
+            __builder.AddComponentParameter(dataSourceSequence, "DataSource", dataSource);
+            __builder.AddComponentParameter(valueSequence, "Value", value);
+            __builder.AddComponentParameter(valueChangedSequence, "ValueChanged", valueChanged);
+            __builder.AddComponentParameter(valueExpressionSequence, "ValueExpression", valueExpression);
+            __builder.CloseComponent();
         }
     }
 }
-#pragma warning restore 1591
