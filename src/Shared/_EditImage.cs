@@ -4,6 +4,8 @@ using GardaNor.DAL.Models;
 using Gardanor.Mobile.Helpers;
 using Gardanor.Mobile.Services.IServices;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
 using Newtonsoft.Json;
 using SkiaSharp;
 using Syncfusion.Blazor.ImageEditor;
@@ -258,7 +260,7 @@ namespace Gardanor.Mobile.Shared
         [Inject] private NavigationManager _NavManager { get; set; }
         [Inject] private IImageService _ImageService { get; set; }
 
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
             __builder.OpenElement(0, "div");
             __builder.AddAttribute(1, "class", "row w-100 align-items-center align-content-center text-center");
@@ -270,7 +272,7 @@ namespace Gardanor.Mobile.Shared
             __builder.AddMarkupContent(6, "<br><br>\r\n            ");
             __builder.OpenElement(7, "button");
             __builder.AddAttribute(8, "type", "button");
-            __builder.AddAttribute(9, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, DisplayAction));
+            __builder.AddAttribute(9, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DisplayAction));
             __builder.AddAttribute(10, "class", "btn btn-sm btn-warning mb-1 mx-2 p-1 w-50");
             __builder.AddMarkupContent(11, "<i class=\"fa-regular fa-camera-retro\"></i>  Fotoğraf Seçin ");
             __builder.CloseElement();
@@ -280,7 +282,7 @@ namespace Gardanor.Mobile.Shared
             __builder.AddAttribute(14, "class", "mb-2");
             __builder.OpenComponent<SfImageEditor>(15);
             __builder.AddComponentParameter(16, "Theme", Syncfusion.Blazor.Theme.Tailwind);
-            __builder.AddComponentParameter(17, "Toolbar", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<ImageEditorToolbarItemModel>>(customToolbarItem));
+            __builder.AddComponentParameter(17, "Toolbar", customToolbarItem);
             __builder.AddComponentParameter(18, "Height", "300px");
             __builder.AddComponentReferenceCapture(19, __value => ImageEditor = (SfImageEditor)__value);
             __builder.CloseComponent();
@@ -290,7 +292,7 @@ namespace Gardanor.Mobile.Shared
             __builder.AddAttribute(22, "class", "text-center mb-2");
             __builder.OpenElement(23, "button");
             __builder.AddAttribute(24, "type", "button");
-            __builder.AddAttribute(25, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, Upload));
+            __builder.AddAttribute(25, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Upload));
             __builder.AddAttribute(26, "class", "btn btn-sm btn-success mx-2 mt-3 p-1 border border-white rounded-pill w-75");
             __builder.AddMarkupContent(27, "<i class=\"fa-solid fa-upload\"></i> Yükle");
             __builder.CloseElement();
@@ -312,7 +314,7 @@ namespace Gardanor.Mobile.Shared
         /// act. "Kapat" or dismissing the sheet does nothing, and the camera path does nothing on
         /// devices that report capture unsupported.
         /// </summary>
-        private async System.Threading.Tasks.Task DisplayAction()
+        private async Task DisplayAction()
         {
             string selectedOption = await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayActionSheet("Seçin:", "Kapat", null, "Kamera", "Galeriden Ekle");
 
