@@ -1,13 +1,14 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 
 namespace Gardanor.Mobile.Shared
 {
     public class  MainLayout : LayoutComponentBase
     {
-        protected override  void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override  void BuildRenderTree(RenderTreeBuilder __builder)
         {
             // NavMenu renders above every page's Body.
-            __builder.OpenComponent<Gardanor.Mobile.Shared.NavMenu>(0);
+            __builder.OpenComponent<NavMenu>(0);
             __builder.CloseComponent();
             __builder.AddMarkupContent(1, "\r\n\r\n\r\n    ");
             __builder.OpenElement(2, "div");

@@ -5,6 +5,7 @@ using GardaNor.DAL.Models;
 using Gardanor.Mobile.Services.IServices;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.IdentityModel.Tokens;
 using Microsoft.JSInterop;
 using Microsoft.Maui.Storage;
@@ -29,7 +30,7 @@ namespace Gardanor.Mobile.Shared
         /// Sequence numbers must stay literal constants, one per call site, so Blazor can match
         /// frames between renders. New markup needs its own numbers; don't compute them.
         /// </summary>
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
             __builder.OpenElement(0, "div");
             __builder.AddAttribute(1, "class", "container align-items-start");
