@@ -118,10 +118,10 @@ namespace Gardanor.Mobile.Pages
                 {
                     // FotoSay is not updated here, because changing the profile photo does not
                     // change how many photos there are.
-                    var result2 = await _MagazaService.GetPictursByUser<ResponseDto?>(userData.UserId);
-                    if (result2 != null && result2.IsSuccess)
+                    var picturesResult = await _MagazaService.GetPictursByUser<ResponseDto?>(userData.UserId);
+                    if (picturesResult != null && picturesResult.IsSuccess)
                     {
-                        Pictures = JsonConvert.DeserializeObject<List<Picture>>(Convert.ToString(result2.Result)) ?? new List<Picture>();
+                        Pictures = JsonConvert.DeserializeObject<List<Picture>>(Convert.ToString(picturesResult.Result)) ?? new List<Picture>();
                         IsLoading = false;
                         StateHasChanged();
 
@@ -150,10 +150,10 @@ namespace Gardanor.Mobile.Pages
                 var result = await _ImageService.DeletePicture<ResponseDto?>(id);
                 if(result!=null && result.IsSuccess)
                 {
-                    var result2 = await _MagazaService.GetPictursByUser<ResponseDto?>(userData.UserId);
-                    if (result2 != null && result2.IsSuccess)
+                    var picturesResult = await _MagazaService.GetPictursByUser<ResponseDto?>(userData.UserId);
+                    if (picturesResult != null && picturesResult.IsSuccess)
                     {
-                        Pictures = JsonConvert.DeserializeObject<List<Picture>>(Convert.ToString(result2.Result)) ?? new List<Picture>();
+                        Pictures = JsonConvert.DeserializeObject<List<Picture>>(Convert.ToString(picturesResult.Result)) ?? new List<Picture>();
                         FotoSay = Pictures.Count();
                         IsLoading = false;
                         StateHasChanged();
