@@ -55,13 +55,13 @@ namespace Gardanor.Mobile.Pages
                 }
 
 
-                ResponseDto? answer2 = await _MagazaService.GetMagazaByUser<ResponseDto>(userData.UserId);
-                if (answer2 != null && answer2.IsSuccess)
+                ResponseDto? response = await _MagazaService.GetMagazaByUser<ResponseDto>(userData.UserId);
+                if (response != null && response.IsSuccess)
                 {
                     // Result is an untyped object, so it is turned back into JSON text and
                     // deserialized into a Magaza. A null result leaves Magazam null, which
                     // switches the view to the create button.
-                    Magazam = JsonConvert.DeserializeObject<Magaza>(Convert.ToString(answer2.Result));
+                    Magazam = JsonConvert.DeserializeObject<Magaza>(Convert.ToString(response.Result));
                 }
                 IsLoading = false;
                 StateHasChanged();
