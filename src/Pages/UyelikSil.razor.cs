@@ -17,10 +17,10 @@ namespace Gardanor.Mobile.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            var resultalFor = Task.Run(async () => await SecureStorage.Default.GetAsync("UserData")).Result;
-            if (!string.IsNullOrWhiteSpace(resultalFor))
+            var storedUserData = Task.Run(async () => await SecureStorage.Default.GetAsync("UserData")).Result;
+            if (!string.IsNullOrWhiteSpace(storedUserData))
             {
-                userData = JsonConvert.DeserializeObject<UserData>(resultalFor);
+                userData = JsonConvert.DeserializeObject<UserData>(storedUserData);
             }
         }
 
@@ -69,9 +69,9 @@ namespace Gardanor.Mobile.Pages
                 {
                     IsLoading = true;
 
-                    var resultFor = await _MuhasebeService.DeleteMembership<ResponseDto>(userData.UserId, userData.AccessToken);
+                    var response = await _MuhasebeService.DeleteMembership<ResponseDto>(userData.UserId, userData.AccessToken);
 
-                    if (resultFor != null && resultFor.IsSuccess)
+                    if (response != null && response.IsSuccess)
                     {
                         IsLoading = false;
                         await Swal.FireAsync(new SweetAlertOptions
