@@ -230,8 +230,8 @@ namespace Gardanor.Mobile.Pages
                     status = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
                     while (!(status == PermissionStatus.Granted || status == PermissionStatus.Restricted || status == PermissionStatus.Denied))
                     {
-                        var _StateStatus  = await RequestLocationPermission();
-                        if(!_StateStatus)
+                        var accepted  = await RequestLocationPermission();
+                        if(!accepted)
                         {
                             await RequestLocationPermission();
                         }
@@ -253,10 +253,10 @@ namespace Gardanor.Mobile.Pages
                 {
                     IsLoggedIn = false;
                 }
-                var responseIl = await _KategoriService.GetAll_Kategori<ResponseDto>();
-                if (responseIl != null && responseIl.IsSuccess)
+                var kategoriResponse = await _KategoriService.GetAll_Kategori<ResponseDto>();
+                if (kategoriResponse != null && kategoriResponse.IsSuccess)
                 {
-                    KategoriList = JsonConvert.DeserializeObject<List<Kategori>>(Convert.ToString(responseIl.Result));
+                    KategoriList = JsonConvert.DeserializeObject<List<Kategori>>(Convert.ToString(kategoriResponse.Result));
                     KategoriList = KategoriList.Where(a=>a.IsActive)
                         .ToList();
                     foreach (var s in KategoriList)
