@@ -348,8 +348,8 @@ namespace Gardanor.Mobile.Pages
                 // Model.Gsm must be exactly 10 characters and start with "5", for example
                 // "5321234567". If Gsm is empty, Substring throws before the length test runs. The
                 // catch below then records it and shows its toast.
-                string Test = Model.Gsm.Substring(0, 1);
-                if (Model.Gsm.Length != 10 || Test != "5")
+                string firstDigit = Model.Gsm.Substring(0, 1);
+                if (Model.Gsm.Length != 10 || firstDigit != "5")
                 {
                     // A wrong GSM format only shows this toast and does not touch ShowError, so a
                     // consent error from an earlier attempt stays visible.
