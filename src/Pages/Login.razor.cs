@@ -58,7 +58,7 @@ namespace Gardanor.Mobile.Pages
             {
                 builder.OpenComponent<EditForm>(13);
                 builder.AddAttribute(14, "class", "text-center");
-                builder.AddAttribute(15, "Model", (object)Input);
+                builder.AddAttribute(15, "Model", Input);
                 builder.AddAttribute(16, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, SendCode));
                 // The EditContext parameter is unused. Validation comes from
                 // DataAnnotationsValidator against the attributes on LoginDto.
@@ -110,7 +110,7 @@ namespace Gardanor.Mobile.Pages
             {
                 builder.OpenComponent<EditForm>(43);
                 builder.AddAttribute(44, "class", "text-center justify-content-center");
-                builder.AddAttribute(45, "Model", (object)Input);
+                builder.AddAttribute(45, "Model", Input);
                 builder.AddAttribute(46, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, CheckCode));
                 builder.AddAttribute(47, "ChildContent", (RenderFragment<EditContext>)(context => form =>
                 {
