@@ -71,7 +71,7 @@ public abstract class AccountTest : AppTest
 public class AccountJobTests : AccountTest
 {
     [Fact]
-    public void J01_AppLaunch_ExpiredTokenIsRefreshedThenAnasayfa()
+    public void AppLaunch_ExpiredTokenIsRefreshedThenAnasayfa()
     {
         var old = StoreSession("5321000002", Expired);
         Render<AppLaunch>();
@@ -83,7 +83,7 @@ public class AccountJobTests : AccountTest
     }
 
     [Fact]
-    public void J02_Anasayfa_CategoriesAuthLinksLocationAndCall()
+    public void Anasayfa_CategoriesAuthLinksLocationAndCall()
     {
         var guest = Render<AnaSayfa>();
         guest.WaitForAssertion(() => Assert.NotEmpty(guest.FindAll("a[href^='/SaticiListele?IsNakliye=0'] img")), Wait);
@@ -105,7 +105,7 @@ public class AccountJobTests : AccountTest
     }
 
     [Fact]
-    public void J03_NavMenu_GuestLinksSellerMenuBadgeAndNakliye()
+    public void NavMenu_GuestLinksSellerMenuBadgeAndNakliye()
     {
         var guest = Render<NavMenu>();
         Assert.NotNull(guest.Find("a[href='/Register']"));
@@ -133,7 +133,7 @@ public class AccountJobTests : AccountTest
     }
 
     [Fact]
-    public void J04_Register_NewBuyerGetsCodeAndIsSignedIn()
+    public void Register_NewBuyerGetsCodeAndIsSignedIn()
     {
         var cut = Render<Register>();
         cut.Find("input[data-mask]").Change("0 (544) 999-88-77");
@@ -159,7 +159,7 @@ public class AccountJobTests : AccountTest
     }
 
     [Fact]
-    public void J05_Login_KnownNumberGetsCodeAndIsSignedIn()
+    public void Login_KnownNumberGetsCodeAndIsSignedIn()
     {
         var cut = Render<Login>();
         cut.Find("input[data-mask]").Change("0 (532) 100-00-01");
@@ -177,7 +177,7 @@ public class AccountJobTests : AccountTest
     }
 
     [Fact]
-    public void J06_Logout_ClearsStorageAndGoesHome()
+    public void Logout_ClearsStorageAndGoesHome()
     {
         SignIn("5551112233");
         SecureStorage.Default.SetAsync("SearchHistory", "x").Wait();

@@ -48,7 +48,7 @@ public abstract class MembershipTest : AppTest
 public class MembershipJobTests : MembershipTest
 {
     [Fact]
-    public void J13_MyServices_switches_add_and_remove_subcategories_then_save()
+    public void MyServices_switches_add_and_remove_subcategories_then_save()
     {
         SignIn("5321000001");
         var cut = Render<MyServices>();
@@ -73,7 +73,7 @@ public class MembershipJobTests : MembershipTest
     }
 
     [Fact]
-    public void J14_MySubscriptions_shows_pending_banner_paid_cards_or_empty_message()
+    public void MySubscriptions_shows_pending_banner_paid_cards_or_empty_message()
     {
         var user = SignIn("5321000002");
         // a token with under three hours left is still valid: the user stays signed in
@@ -101,7 +101,7 @@ public class MembershipJobTests : MembershipTest
     }
 
     [Fact]
-    public void J15_NewSubscription_totals_unpaid_categories_and_creates_the_order()
+    public void NewSubscription_totals_unpaid_categories_and_creates_the_order()
     {
         SignIn(Sahin);
         var cut = Render<NewSubscription>();
@@ -154,7 +154,7 @@ public class MembershipJobTests : MembershipTest
     }
 
     [Fact]
-    public void J16_IFrameOdemeSayfasi_total_unpaid_bank_answer_and_cancel()
+    public void IFrameOdemeSayfasi_total_unpaid_bank_answer_and_cancel()
     {
         StartOrder(Sahin);
         var cut = Render<IFrameOdemeSayfasi>();
@@ -191,7 +191,7 @@ public class MembershipJobTests : MembershipTest
     }
 
     [Fact]
-    public void J16_IFrameOdemeSayfasi_paid_gateway_shows_the_iframe_with_its_token()
+    public void IFrameOdemeSayfasi_paid_gateway_shows_the_iframe_with_its_token()
     {
         PayTrGateway.AnswerPaid(true);
         StartOrder(Sahin);
@@ -203,7 +203,7 @@ public class MembershipJobTests : MembershipTest
     }
 
     [Fact]
-    public async Task J17_OdemeSayfasi_card_form_cvv_help_unpaid_answer_and_cancel()
+    public async Task OdemeSayfasi_card_form_cvv_help_unpaid_answer_and_cancel()
     {
         StartOrder(Sahin);
         var cut = Render<OdemeSayfasi>();
@@ -234,7 +234,7 @@ public class MembershipJobTests : MembershipTest
     }
 
     [Fact]
-    public void J21_MyOrders_lists_the_users_orders_with_date_amount_and_state()
+    public void MyOrders_lists_the_users_orders_with_date_amount_and_state()
     {
         StartOrder(Sahin);
         var order = OpenOrder();

@@ -21,7 +21,7 @@ public class SearchJobTests : AppTest
         cut.Find(".loading-overlay").GetAttribute("style")!.Contains("none") ? cut.FindAll("div.row.mb-3 label.form-label[style*='font-size: 10px; font-weight: bold; margin']").Select(l => l.TextContent).ToArray() : [];
 
     [Fact]
-    public void J07_NearbySellersNearestFirst_SliderResearches_CallAndWhatsApp()
+    public void NearbySellersNearestFirst_SliderResearches_CallAndWhatsApp()
     {
         SignIn("5551112233");
         var cut = Open("Id=1&IsNakliye=0");
@@ -43,7 +43,7 @@ public class SearchJobTests : AppTest
     }
 
     [Fact]
-    public void J08_KeywordSearchMatchesDistrict_EmptyKeywordWarns()
+    public void KeywordSearchMatchesDistrict_EmptyKeywordWarns()
     {
         var cut = Open("Id=1&IsNakliye=0");
         cut.WaitForAssertion(() => Assert.Equal(3, Cards(cut).Length), Wait);
@@ -58,7 +58,7 @@ public class SearchJobTests : AppTest
     }
 
     [Fact]
-    public void J09_CityToCityFindsActiveCarriers()
+    public void CityToCityFindsActiveCarriers()
     {
         var cut = Open("IsNakliye=1&Id=26");
         cut.WaitForAssertion(() => Assert.Equal(new[] { "", "İstanbul" },
@@ -150,7 +150,7 @@ public class ProfileJobTests : AppTest
     private const string U = "5f2b7c1e-0a41-4d3b-9c61-1a2b3c4d5e0";
 
     [Fact]
-    public void J10_ProfileShowsStoreAccountPicturesServices_CountsView()
+    public void ProfileShowsStoreAccountPicturesServices_CountsView()
     {
         var cut = Render<Pages.ProfilGoruntule>(p => p.Add(x => x.UserId, U + "1"));
         cut.WaitForAssertion(() => Assert.Contains("YILMAZ TADİLAT", cut.Markup), Wait);
@@ -213,7 +213,7 @@ public class ProfileJobTests : AppTest
     }
 
     [Fact]
-    public void J11_BuyerSavesActivatesSellerAndSavesSellerForm()
+    public void BuyerSavesActivatesSellerAndSavesSellerForm()
     {
         var user = SignIn("5551112233");
         var cut = OpenProfileForm();
@@ -314,7 +314,7 @@ public class ProfileJobTests : AppTest
     }
 
     [Fact]
-    public void J12_DeleteNeedsEvetThenDeletesAccountAndSignsOut()
+    public void DeleteNeedsEvetThenDeletesAccountAndSignsOut()
     {
         var user = SignIn("5551112233");
         AnswerDialogs(true);

@@ -75,7 +75,7 @@ public abstract class StoreTest : AppTest
 public class StoreJobTests : StoreTest
 {
     [Fact]
-    public void J18_MyStore_adds_store_edits_description_and_saves_location()
+    public void MyStore_adds_store_edits_description_and_saves_location()
     {
         var identity = Services.GetRequiredService<IIdentityService>();
         Assert.True(identity.RegisterStep1(new UserDto { Gsm = "5329990001", Ad = "YENİ", Soyad = "SATICI", Latitude = 40, Longitude = 29 }).Result.Success);
@@ -119,7 +119,7 @@ public class StoreJobTests : StoreTest
     }
 
     [Fact]
-    public void J19_MyPictures_lists_sets_profile_deletes_and_uploads_a_scaled_photo()
+    public void MyPictures_lists_sets_profile_deletes_and_uploads_a_scaled_photo()
     {
         SignIn("5321000001");
         var ids = Locked(s => s.Pictures.Where(p => p.UserId == Yilmaz).Select(p => p.Id).ToList());
@@ -154,7 +154,7 @@ public class StoreJobTests : StoreTest
     }
 
     [Fact]
-    public void J20_NakliyeAyar_switch_on_route_saved_and_48h_dial()
+    public void NakliyeAyar_switch_on_route_saved_and_48h_dial()
     {
         var user = SignIn("5321000001");
         var cut = Render<NakliyeAyar>();
@@ -188,7 +188,7 @@ public class StoreJobTests : StoreTest
     }
 
     [Fact]
-    public void J22_Deneme_route_renders_an_empty_page()
+    public void Deneme_route_renders_an_empty_page()
     {
         Services.GetRequiredService<NavigationManager>().NavigateTo("/deneme");
         var cut = Render<Main>();
