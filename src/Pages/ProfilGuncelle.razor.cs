@@ -569,7 +569,7 @@ namespace Gardanor.Mobile.Pages
             builder.AddAttribute(309, "CssClass", "custom-iOS");
             // isChecked is bound two-way, and ValueChange also saves it to the server at once.
             builder.AddAttribute(310, "Checked", isChecked);
-            builder.AddAttribute(311, "CheckedChanged", EventCallback.Factory.Create<bool>(this, (Action<bool>)(value => isChecked = value)));
+            builder.AddAttribute(311, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => isChecked = value));
             builder.AddAttribute(312, "CheckedExpression", (Expression<Func<bool>>)(() => isChecked));
             builder.CloseComponent();
             builder.CloseElement();
