@@ -1122,10 +1122,10 @@ namespace Gardanor.Mobile.Pages
             // The neighbourhood lookup needs both province and district, because district names
             // can repeat across provinces.
             string secilenIl = Cari.CariIl;
-            var getIlcelerResp = await _PttService.GetMahallelerByIlIlceAdi<ResponseDto>(secilenIl, Cari.CariIlce, userData.AccessToken);
-            if (getIlcelerResp != null && getIlcelerResp.IsSuccess)
+            var mahalleResp = await _PttService.GetMahallelerByIlIlceAdi<ResponseDto>(secilenIl, Cari.CariIlce, userData.AccessToken);
+            if (mahalleResp != null && mahalleResp.IsSuccess)
             {
-                Mahalleler = JsonConvert.DeserializeObject<List<string>>(Convert.ToString(getIlcelerResp.Result));
+                Mahalleler = JsonConvert.DeserializeObject<List<string>>(Convert.ToString(mahalleResp.Result));
                 EnableMahalle = true;
             }
         }
