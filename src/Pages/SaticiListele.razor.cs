@@ -646,9 +646,9 @@ namespace Gardanor.Mobile.Pages
                 {
                     // An expired token still sets SD.UserData. Only IsLoggedIn depends on ValidTo
                     // being later than the current UTC time.
-                    var validToken1 = new JwtSecurityTokenHandler().ReadToken(userData.AccessToken) as JwtSecurityToken;
+                    var jwtToken = new JwtSecurityTokenHandler().ReadToken(userData.AccessToken) as JwtSecurityToken;
                     SD.UserData = userData;
-                    if (validToken1 != null && (validToken1.ValidTo > DateTime.UtcNow))
+                    if (jwtToken != null && (jwtToken.ValidTo > DateTime.UtcNow))
                     {
                         IsLoggedIn = true;
                         StateHasChanged();
