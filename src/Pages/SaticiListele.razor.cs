@@ -1109,13 +1109,13 @@ namespace Gardanor.Mobile.Pages
                 if (!string.IsNullOrWhiteSpace(sonucuserData))
                 {
 
-                    UserData parseTask = JsonConvert.DeserializeObject<UserData>(sonucuserData);
+                    UserData savedUser = JsonConvert.DeserializeObject<UserData>(sonucuserData);
                     var location = await _locationProvider.GetLocation();
                     KategoriDistanceDto dto = new KategoriDistanceDto()
                     {
                         Distance = Distance,
                         KategoriId = Id,
-                        UserId = parseTask.UserId,
+                        UserId = savedUser.UserId,
                         AliciLong = location.Longitude,
                         AliciLat = location.Latitude
                     };
