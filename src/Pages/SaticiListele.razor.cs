@@ -743,7 +743,7 @@ namespace Gardanor.Mobile.Pages
                 {
                     // Location mode drops the transport flag so that a later restore does not
                     // reopen in transport mode.
-                    bool a = await Task.Run(() =>
+                    await Task.Run(() =>
                     {
                         return SecureStorage.Default.Remove("IsNakliyeStr");
                     });
@@ -1091,7 +1091,7 @@ namespace Gardanor.Mobile.Pages
                 IsLoading = true;
                 IlilceAra = false;
                 StateHasChanged();
-                bool a = await Task.Run(() =>
+                await Task.Run(() =>
                 {
                     SecureStorage.Default.Remove("Keyword");
                     return SecureStorage.Default.Remove("IlilceAra");
@@ -1296,7 +1296,7 @@ namespace Gardanor.Mobile.Pages
                             await SecureStorage.Default.SetAsync("IsNakliyeStr", "true");
                         });
 
-                        bool a = await Task.Run(() =>
+                        await Task.Run(() =>
                         {
                             return SecureStorage.Default.Remove("IlilceAra");
                         });
@@ -1326,17 +1326,17 @@ namespace Gardanor.Mobile.Pages
         /// </summary>
         private async Task ChangeToNakliye()
         {
-            bool a = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("SearchHistory");
             });
 
-            bool b = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("IlilceAra");
             });
 
-            bool c = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("Keyword");
             });
@@ -1369,30 +1369,30 @@ namespace Gardanor.Mobile.Pages
             IsNakliye = 0;
 
 
-            bool a = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("SearchHistory");
             });
 
-            bool b = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("IsNakliyeStr");
             });
 
-            bool c = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("KalkisSehirStr");
             });
 
-            bool d = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("VarisSehirStr");
             });
-            bool e = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("VarisSehirListStr");
             });
-            bool f = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("KalkisIlListStr");
             });
