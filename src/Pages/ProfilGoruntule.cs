@@ -535,8 +535,8 @@ namespace Gardanor.Mobile.Pages
                     // so the page shows the count including this visit without fetching the store
                     // again. A null count becomes 1, and a failed registration leaves the count
                     // unchanged.
-                    ResponseDto dtomg = await _MagazaService.MagazaGoruntulenmeSay<ResponseDto>(Magazam.Id);
-                    if (dtomg != null && dtomg.IsSuccess)
+                    ResponseDto goruntulenmeResponse = await _MagazaService.MagazaGoruntulenmeSay<ResponseDto>(Magazam.Id);
+                    if (goruntulenmeResponse != null && goruntulenmeResponse.IsSuccess)
                     {
                         if (Magazam.GoruntulenmeSay != null)
                             Magazam.GoruntulenmeSay += 1;
