@@ -525,7 +525,7 @@ namespace Gardanor.Mobile.Pages
                     return await SecureStorage.Default.GetAsync("KategoriAdi");
                 });
                 this.KategoriAdi = KategoriAdi;
-                GardaNor.DAL.Dto.Responses.ResponseDto responsemagaza = await _MagazaService.GetMagazaByUser<GardaNor.DAL.Dto.Responses.ResponseDto>(UserId);
+                ResponseDto responsemagaza = await _MagazaService.GetMagazaByUser<ResponseDto>(UserId);
                 if (responsemagaza != null && responsemagaza.IsSuccess)
                 {
                     // Magazam is replaced only on success. On failure it stays the default empty
@@ -544,7 +544,7 @@ namespace Gardanor.Mobile.Pages
                             Magazam.GoruntulenmeSay = 1;
                     }
                 }
-                GardaNor.DAL.Dto.Responses.ResponseDto cariresponse = await _MuhasebeService.GetCariById<GardaNor.DAL.Dto.Responses.ResponseDto>(UserId);
+                ResponseDto cariresponse = await _MuhasebeService.GetCariById<ResponseDto>(UserId);
                 if (cariresponse != null && cariresponse.IsSuccess)
                 {
                     // cariDto is replaced wholesale here. This must happen before the picture step
@@ -555,7 +555,7 @@ namespace Gardanor.Mobile.Pages
 
                 // Only approved pictures are requested. They feed both the gallery and the profile
                 // photo.
-                GardaNor.DAL.Dto.Responses.ResponseDto picresponse = await _MagazaService.GetApprovedPictursByUser<GardaNor.DAL.Dto.Responses.ResponseDto>(UserId);
+                ResponseDto picresponse = await _MagazaService.GetApprovedPictursByUser<ResponseDto>(UserId);
 
                 if (picresponse != null && picresponse.IsSuccess)
                 {
@@ -574,7 +574,7 @@ namespace Gardanor.Mobile.Pages
                     }
                 }
                
-                GardaNor.DAL.Dto.Responses.ResponseDto akresponse = await _KategoriService.Get_AltKategoriByUser<GardaNor.DAL.Dto.Responses.ResponseDto>(UserId);
+                ResponseDto akresponse = await _KategoriService.Get_AltKategoriByUser<ResponseDto>(UserId);
                 if (akresponse!=null && akresponse.IsSuccess)
                 {
                     AltKategoriList = JsonConvert.DeserializeObject<List<AltKategori>>(Convert.ToString(akresponse.Result));
@@ -613,7 +613,7 @@ namespace Gardanor.Mobile.Pages
 
             try
             {
-                bool isSupported = Microsoft.Maui.ApplicationModel.Communication.PhoneDialer.Default.IsSupported;
+                bool isSupported = PhoneDialer.Default.IsSupported;
                 if (isSupported)
                 {
                     // The number is passed exactly as "+90" followed by the stored digits, with no
