@@ -518,13 +518,10 @@ namespace Gardanor.Mobile.Pages
                 // way the loading animation is visible during the whole sequence of service calls.
                 IsLoading = true;
                 StateHasChanged();
-               // The local variable deliberately shadows the property. It is then copied to
-               // this.KategoriAdi so the header shows the stored category name.
-               string KategoriAdi = await Task.Run(async () =>
+                KategoriAdi = await Task.Run(async () =>
                 {
                     return await SecureStorage.Default.GetAsync("KategoriAdi");
                 });
-                this.KategoriAdi = KategoriAdi;
                 ResponseDto responsemagaza = await _MagazaService.GetMagazaByUser<ResponseDto>(UserId);
                 if (responsemagaza != null && responsemagaza.IsSuccess)
                 {
