@@ -960,7 +960,7 @@ namespace Gardanor.Mobile.Pages
 
                 // The text is appended to the URI without URL encoding. The phone number is built
                 // the same way as in TelefonAra.
-                await Launcher.OpenAsync(new Uri("whatsapp://send?text=" + "" + text + "&phone=" + "+90" + dto.Gsm));
+                await Launcher.OpenAsync(new Uri("whatsapp://send?text=" + text + "&phone=" + "+90" + dto.Gsm));
 
             }
             catch (Exception ex)
