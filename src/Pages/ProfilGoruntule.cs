@@ -518,14 +518,11 @@ namespace Gardanor.Mobile.Pages
                 // way the loading animation is visible during the whole sequence of service calls.
                 IsLoading = true;
                 StateHasChanged();
-               // The local variable deliberately shadows the property. It is then copied to
-               // this.KategoriAdi so the header shows the stored category name.
-               string KategoriAdi = await Task.Run(async () =>
+                KategoriAdi = await Task.Run(async () =>
                 {
                     return await SecureStorage.Default.GetAsync("KategoriAdi");
                 });
-                this.KategoriAdi = KategoriAdi;
-                GardaNor.DAL.Dto.Responses.ResponseDto responsemagaza = await _MagazaService.GetMagazaByUser<GardaNor.DAL.Dto.Responses.ResponseDto>(UserId);
+                ResponseDto responsemagaza = await _MagazaService.GetMagazaByUser<ResponseDto>(UserId);
                 if (responsemagaza != null && responsemagaza.IsSuccess)
                 {
                     // Magazam is replaced only on success. On failure it stays the default empty
@@ -535,8 +532,8 @@ namespace Gardanor.Mobile.Pages
                     // so the page shows the count including this visit without fetching the store
                     // again. A null count becomes 1, and a failed registration leaves the count
                     // unchanged.
-                    ResponseDto dtomg = await _MagazaService.MagazaGoruntulenmeSay<ResponseDto>(Magazam.Id);
-                    if (dtomg != null && dtomg.IsSuccess)
+                    ResponseDto goruntulenmeResponse = await _MagazaService.MagazaGoruntulenmeSay<ResponseDto>(Magazam.Id);
+                    if (goruntulenmeResponse != null && goruntulenmeResponse.IsSuccess)
                     {
                         if (Magazam.GoruntulenmeSay != null)
                             Magazam.GoruntulenmeSay += 1;
@@ -544,7 +541,7 @@ namespace Gardanor.Mobile.Pages
                             Magazam.GoruntulenmeSay = 1;
                     }
                 }
-                GardaNor.DAL.Dto.Responses.ResponseDto cariresponse = await _MuhasebeService.GetCariById<GardaNor.DAL.Dto.Responses.ResponseDto>(UserId);
+                ResponseDto cariresponse = await _MuhasebeService.GetCariById<ResponseDto>(UserId);
                 if (cariresponse != null && cariresponse.IsSuccess)
                 {
                     // cariDto is replaced wholesale here. This must happen before the picture step
@@ -555,7 +552,7 @@ namespace Gardanor.Mobile.Pages
 
                 // Only approved pictures are requested. They feed both the gallery and the profile
                 // photo.
-                GardaNor.DAL.Dto.Responses.ResponseDto picresponse = await _MagazaService.GetApprovedPictursByUser<GardaNor.DAL.Dto.Responses.ResponseDto>(UserId);
+                ResponseDto picresponse = await _MagazaService.GetApprovedPictursByUser<ResponseDto>(UserId);
 
                 if (picresponse != null && picresponse.IsSuccess)
                 {
@@ -574,7 +571,7 @@ namespace Gardanor.Mobile.Pages
                     }
                 }
                
-                GardaNor.DAL.Dto.Responses.ResponseDto akresponse = await _KategoriService.Get_AltKategoriByUser<GardaNor.DAL.Dto.Responses.ResponseDto>(UserId);
+                ResponseDto akresponse = await _KategoriService.Get_AltKategoriByUser<ResponseDto>(UserId);
                 if (akresponse!=null && akresponse.IsSuccess)
                 {
                     AltKategoriList = JsonConvert.DeserializeObject<List<AltKategori>>(Convert.ToString(akresponse.Result));
@@ -613,7 +610,7 @@ namespace Gardanor.Mobile.Pages
 
             try
             {
-                bool isSupported = Microsoft.Maui.ApplicationModel.Communication.PhoneDialer.Default.IsSupported;
+                bool isSupported = PhoneDialer.Default.IsSupported;
                 if (isSupported)
                 {
                     // The number is passed exactly as "+90" followed by the stored digits, with no

@@ -569,7 +569,7 @@ namespace Gardanor.Mobile.Pages
             builder.AddAttribute(309, "CssClass", "custom-iOS");
             // isChecked is bound two-way, and ValueChange also saves it to the server at once.
             builder.AddAttribute(310, "Checked", isChecked);
-            builder.AddAttribute(311, "CheckedChanged", EventCallback.Factory.Create<bool>(this, (Action<bool>)(value => isChecked = value)));
+            builder.AddAttribute(311, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => isChecked = value));
             builder.AddAttribute(312, "CheckedExpression", (Expression<Func<bool>>)(() => isChecked));
             builder.CloseComponent();
             builder.CloseElement();
@@ -1122,10 +1122,10 @@ namespace Gardanor.Mobile.Pages
             // The neighbourhood lookup needs both province and district, because district names
             // can repeat across provinces.
             string secilenIl = Cari.CariIl;
-            var getIlcelerResp = await _PttService.GetMahallelerByIlIlceAdi<ResponseDto>(secilenIl, Cari.CariIlce, userData.AccessToken);
-            if (getIlcelerResp != null && getIlcelerResp.IsSuccess)
+            var mahalleResp = await _PttService.GetMahallelerByIlIlceAdi<ResponseDto>(secilenIl, Cari.CariIlce, userData.AccessToken);
+            if (mahalleResp != null && mahalleResp.IsSuccess)
             {
-                Mahalleler = JsonConvert.DeserializeObject<List<string>>(Convert.ToString(getIlcelerResp.Result));
+                Mahalleler = JsonConvert.DeserializeObject<List<string>>(Convert.ToString(mahalleResp.Result));
                 EnableMahalle = true;
             }
         }

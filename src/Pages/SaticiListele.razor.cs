@@ -646,9 +646,9 @@ namespace Gardanor.Mobile.Pages
                 {
                     // An expired token still sets SD.UserData. Only IsLoggedIn depends on ValidTo
                     // being later than the current UTC time.
-                    var validToken1 = new JwtSecurityTokenHandler().ReadToken(userData.AccessToken) as JwtSecurityToken;
+                    var jwtToken = new JwtSecurityTokenHandler().ReadToken(userData.AccessToken) as JwtSecurityToken;
                     SD.UserData = userData;
-                    if (validToken1 != null && (validToken1.ValidTo > DateTime.UtcNow))
+                    if (jwtToken != null && (jwtToken.ValidTo > DateTime.UtcNow))
                     {
                         IsLoggedIn = true;
                         StateHasChanged();
@@ -743,7 +743,7 @@ namespace Gardanor.Mobile.Pages
                 {
                     // Location mode drops the transport flag so that a later restore does not
                     // reopen in transport mode.
-                    bool a = await Task.Run(() =>
+                    await Task.Run(() =>
                     {
                         return SecureStorage.Default.Remove("IsNakliyeStr");
                     });
@@ -960,7 +960,7 @@ namespace Gardanor.Mobile.Pages
 
                 // The text is appended to the URI without URL encoding. The phone number is built
                 // the same way as in TelefonAra.
-                await Launcher.OpenAsync(new Uri("whatsapp://send?text=" + "" + text + "&phone=" + "+90" + dto.Gsm));
+                await Launcher.OpenAsync(new Uri("whatsapp://send?text=" + text + "&phone=" + "+90" + dto.Gsm));
 
             }
             catch (Exception ex)
@@ -1091,7 +1091,7 @@ namespace Gardanor.Mobile.Pages
                 IsLoading = true;
                 IlilceAra = false;
                 StateHasChanged();
-                bool a = await Task.Run(() =>
+                await Task.Run(() =>
                 {
                     SecureStorage.Default.Remove("Keyword");
                     return SecureStorage.Default.Remove("IlilceAra");
@@ -1109,13 +1109,13 @@ namespace Gardanor.Mobile.Pages
                 if (!string.IsNullOrWhiteSpace(sonucuserData))
                 {
 
-                    UserData parseTask = JsonConvert.DeserializeObject<UserData>(sonucuserData);
+                    UserData savedUser = JsonConvert.DeserializeObject<UserData>(sonucuserData);
                     var location = await _locationProvider.GetLocation();
                     KategoriDistanceDto dto = new KategoriDistanceDto()
                     {
                         Distance = Distance,
                         KategoriId = Id,
-                        UserId = parseTask.UserId,
+                        UserId = savedUser.UserId,
                         AliciLong = location.Longitude,
                         AliciLat = location.Latitude
                     };
@@ -1296,7 +1296,7 @@ namespace Gardanor.Mobile.Pages
                             await SecureStorage.Default.SetAsync("IsNakliyeStr", "true");
                         });
 
-                        bool a = await Task.Run(() =>
+                        await Task.Run(() =>
                         {
                             return SecureStorage.Default.Remove("IlilceAra");
                         });
@@ -1326,17 +1326,17 @@ namespace Gardanor.Mobile.Pages
         /// </summary>
         private async Task ChangeToNakliye()
         {
-            bool a = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("SearchHistory");
             });
 
-            bool b = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("IlilceAra");
             });
 
-            bool c = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("Keyword");
             });
@@ -1369,30 +1369,30 @@ namespace Gardanor.Mobile.Pages
             IsNakliye = 0;
 
 
-            bool a = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("SearchHistory");
             });
 
-            bool b = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("IsNakliyeStr");
             });
 
-            bool c = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("KalkisSehirStr");
             });
 
-            bool d = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("VarisSehirStr");
             });
-            bool e = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("VarisSehirListStr");
             });
-            bool f = await Task.Run(() =>
+            await Task.Run(() =>
             {
                 return SecureStorage.Default.Remove("KalkisIlListStr");
             });
