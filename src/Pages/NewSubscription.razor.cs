@@ -1,6 +1,6 @@
 using CurrieTechnologies.Razor.SweetAlert2;
 using GardaNor.DAL;
-using DAL = GardaNor.DAL;
+using GardaNor.DAL.Dto.Responses;
 using GardaNor.DAL.Dto.Requests;
 using GardaNor.DAL.Models;
 using Gardanor.Mobile.Services.IServices;
@@ -46,10 +46,10 @@ public partial class NewSubscription
                 if (tokenResult.ValidTo > DateTime.UtcNow) { IsLoggedIn = true; }
                 if (IsLoggedIn)
                 {
-                    var response = await _MuhasebeService.GetActiveOrderWithSubscriptionsByUserId<DAL.Dto.Responses.ResponseDto>(userData.UserId, userData.AccessToken);
+                    var response = await _MuhasebeService.GetActiveOrderWithSubscriptionsByUserId<ResponseDto>(userData.UserId, userData.AccessToken);
                     if (response != null && response.IsSuccess)
                     {
-                        var deserializeOrder = JsonConvert.DeserializeObject<DAL.Dto.Responses.ActiveOrderWithSubscriptionsDto>(Convert.ToString(response.Result));
+                        var deserializeOrder = JsonConvert.DeserializeObject<ActiveOrderWithSubscriptionsDto>(Convert.ToString(response.Result));
                         if (deserializeOrder != null && deserializeOrder.ActiveOrder != null)
                         {
                             await Task.Run(async () => await SecureStorage.Default.SetAsync("OrderId", deserializeOrder.ActiveOrder.Id.ToString()));
@@ -60,7 +60,7 @@ public partial class NewSubscription
                     }
                     // no open order: the packages and the unpaid categories are loaded
                     {
-                        var responsePaket = await _MuhasebeService.GetAllUyelikPaket<DAL.Dto.Responses.ResponseDto>(true, userData.AccessToken);
+                        var responsePaket = await _MuhasebeService.GetAllUyelikPaket<ResponseDto>(true, userData.AccessToken);
                         if (responsePaket != null && responsePaket.IsSuccess)
                         {
                             Paketler = JsonConvert.DeserializeObject<List<UyelikPaket>>(Convert.ToString(responsePaket.Result));
@@ -72,10 +72,10 @@ public partial class NewSubscription
                                 }
                             }
                         }
-                        var response2 = await _MuhasebeService.Get_BekleyenOdeme<DAL.Dto.Responses.ResponseDto>(userData.UserId, userData.AccessToken);
+                        var response2 = await _MuhasebeService.Get_BekleyenOdeme<ResponseDto>(userData.UserId, userData.AccessToken);
                         if (response2 != null && response2.IsSuccess)
                         {
-                            var deserializeOrder = JsonConvert.DeserializeObject<DAL.Dto.Responses.KategoriListDto>(Convert.ToString(response2.Result));
+                            var deserializeOrder = JsonConvert.DeserializeObject<KategoriListDto>(Convert.ToString(response2.Result));
                             if (deserializeOrder != null)
                             {
                                 BekleyenOdeme = deserializeOrder.NonUyeKategoriList.Count();
@@ -139,7 +139,7 @@ public partial class NewSubscription
                     UserId = userData.UserId
                 };
                 Order addedOrder = new();
-                var response = await _MuhasebeService.UpsertOrder<DAL.Dto.Responses.ResponseDto>(addOrder, userData.AccessToken);
+                var response = await _MuhasebeService.UpsertOrder<ResponseDto>(addOrder, userData.AccessToken);
                 if (response != null && response.IsSuccess)
                 {
                     addedOrder = JsonConvert.DeserializeObject<Order>(Convert.ToString(response.Result));
@@ -179,7 +179,7 @@ public partial class NewSubscription
                     };
                     Array.Resize(ref user_basket, user_basket.Length + 1);
                     user_basket[user_basket.Length - 1] = row;
-                    var response2 = await _MuhasebeService.UpsertSubscription<DAL.Dto.Responses.ResponseDto>(subscription, userData.AccessToken);
+                    var response2 = await _MuhasebeService.UpsertSubscription<ResponseDto>(subscription, userData.AccessToken);
                     if (response2 != null && response2.IsSuccess)
                     {
                         var addedSubscription = JsonConvert.DeserializeObject<Subscription>(Convert.ToString(response2.Result));
@@ -188,11 +188,11 @@ public partial class NewSubscription
                             OrderId = addedOrder.Id,
                             SubscriptionId = addedSubscription.Id
                         };
-                        await _MuhasebeService.OrderaSubscriptionEkle<DAL.Dto.Responses.ResponseDto>(upsertDto, userData.AccessToken);
+                        await _MuhasebeService.OrderaSubscriptionEkle<ResponseDto>(upsertDto, userData.AccessToken);
                     }
                     else
                     {
-                        await _MuhasebeService.OrderSubscriptionIptalEt<DAL.Dto.Responses.ResponseDto>(addedOrder.Id, userData.AccessToken);
+                        await _MuhasebeService.OrderSubscriptionIptalEt<ResponseDto>(addedOrder.Id, userData.AccessToken);
                         IsLoading = false;
                         StateHasChanged();
                         await Swal.FireAsync(new SweetAlertOptions
