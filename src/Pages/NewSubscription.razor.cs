@@ -40,10 +40,10 @@ public partial class NewSubscription
             if (!string.IsNullOrWhiteSpace(userJson))
             {
                 userData = JsonConvert.DeserializeObject<UserData>(userJson);
-                var tokenResult = new JwtSecurityTokenHandler().ReadToken(userData.AccessToken) as JwtSecurityToken;
+                var jwtToken = new JwtSecurityTokenHandler().ReadToken(userData.AccessToken) as JwtSecurityToken;
                 SD.UserData = userData;
 
-                if (tokenResult.ValidTo > DateTime.UtcNow) { IsLoggedIn = true; }
+                if (jwtToken.ValidTo > DateTime.UtcNow) { IsLoggedIn = true; }
                 if (IsLoggedIn)
                 {
                     var response = await _MuhasebeService.GetActiveOrderWithSubscriptionsByUserId<ResponseDto>(userData.UserId, userData.AccessToken);
@@ -72,14 +72,14 @@ public partial class NewSubscription
                                 }
                             }
                         }
-                        var response2 = await _MuhasebeService.Get_BekleyenOdeme<ResponseDto>(userData.UserId, userData.AccessToken);
-                        if (response2 != null && response2.IsSuccess)
+                        var bekleyenResponse = await _MuhasebeService.Get_BekleyenOdeme<ResponseDto>(userData.UserId, userData.AccessToken);
+                        if (bekleyenResponse != null && bekleyenResponse.IsSuccess)
                         {
-                            var deserializeOrder = JsonConvert.DeserializeObject<KategoriListDto>(Convert.ToString(response2.Result));
-                            if (deserializeOrder != null)
+                            var kategoriList = JsonConvert.DeserializeObject<KategoriListDto>(Convert.ToString(bekleyenResponse.Result));
+                            if (kategoriList != null)
                             {
-                                BekleyenOdeme = deserializeOrder.NonUyeKategoriList.Count();
-                                Kategoriler = deserializeOrder.NonUyeKategoriList;
+                                BekleyenOdeme = kategoriList.NonUyeKategoriList.Count();
+                                Kategoriler = kategoriList.NonUyeKategoriList;
 
                                 StateHasChanged();
                             }
@@ -179,10 +179,10 @@ public partial class NewSubscription
                     };
                     Array.Resize(ref user_basket, user_basket.Length + 1);
                     user_basket[user_basket.Length - 1] = row;
-                    var response2 = await _MuhasebeService.UpsertSubscription<ResponseDto>(subscription, userData.AccessToken);
-                    if (response2 != null && response2.IsSuccess)
+                    var subscriptionResponse = await _MuhasebeService.UpsertSubscription<ResponseDto>(subscription, userData.AccessToken);
+                    if (subscriptionResponse != null && subscriptionResponse.IsSuccess)
                     {
-                        var addedSubscription = JsonConvert.DeserializeObject<Subscription>(Convert.ToString(response2.Result));
+                        var addedSubscription = JsonConvert.DeserializeObject<Subscription>(Convert.ToString(subscriptionResponse.Result));
                         var upsertDto = new OrderSubscriptionDto
                         {
                             OrderId = addedOrder.Id,
