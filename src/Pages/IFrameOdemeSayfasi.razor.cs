@@ -197,10 +197,10 @@ namespace Gardanor.Mobile.Pages
             {
                 Data = JsonConvert.DeserializeObject<UserData>(userDataJson);
 
-                var responseTask = await _MuhasebeService.GetCariById<ResponseDto>(Data.UserId);
-                if (responseTask != null && responseTask.IsSuccess)
+                var cariResponse = await _MuhasebeService.GetCariById<ResponseDto>(Data.UserId);
+                if (cariResponse != null && cariResponse.IsSuccess)
                 {
-                    Cari = JsonConvert.DeserializeObject<CariDto>(Convert.ToString(responseTask.Result));
+                    Cari = JsonConvert.DeserializeObject<CariDto>(Convert.ToString(cariResponse.Result));
                     kampanyaDto.UserId = Cari.Id;
                 }
 
