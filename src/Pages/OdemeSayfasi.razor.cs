@@ -251,10 +251,10 @@ namespace Gardanor.Mobile.Pages
             if (!string.IsNullOrWhiteSpace(userDataString))
             {
                 Data = JsonConvert.DeserializeObject<UserData>(userDataString);
-                ResponseDto? Result = await _MuhasebeService.GetCariById<ResponseDto>(Data.UserId);
-                if (Result != null && Result.IsSuccess)
+                ResponseDto? cariResponse = await _MuhasebeService.GetCariById<ResponseDto>(Data.UserId);
+                if (cariResponse != null && cariResponse.IsSuccess)
                 {
-                    Cari = JsonConvert.DeserializeObject<CariDto>(Convert.ToString(Result.Result));
+                    Cari = JsonConvert.DeserializeObject<CariDto>(Convert.ToString(cariResponse.Result));
                 }
             }
             IsLoading = false;
