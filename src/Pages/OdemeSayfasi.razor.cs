@@ -65,7 +65,7 @@ namespace Gardanor.Mobile.Pages
             builder.OpenComponent<EditForm>(15);
             builder.AddComponentParameter(16, "class", "text-center align-items-center text-center");
             builder.AddComponentParameter(17, "Model", Kart);
-            builder.AddComponentParameter(18, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<EditContext, Task>(OdemeAl)));
+            builder.AddComponentParameter(18, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, OdemeAl));
             builder.AddComponentParameter(19, "ChildContent", (RenderFragment<EditContext>)(context => form =>
             {
                 form.OpenComponent<DataAnnotationsValidator>(20);
@@ -121,7 +121,7 @@ namespace Gardanor.Mobile.Pages
                 form.AddAttribute(56, "class", "col-4 ");
                 form.AddMarkupContent(57, "<span class=\"text-muted text-white\">Ay</span>\r\n                                        ");
                 form.OpenComponent<SfMaskedTextBox>(58);
-                form.AddComponentParameter(59, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, new Func<Task>(CheckAy)));
+                form.AddComponentParameter(59, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, CheckAy));
                 form.AddComponentParameter(60, "class", "text-center w-100 ");
                 form.AddComponentParameter(61, "Mask", "00");
                 form.AddComponentParameter(62, "Value", Kart.SktAy);
@@ -135,7 +135,7 @@ namespace Gardanor.Mobile.Pages
                 form.AddAttribute(67, "class", "col-4");
                 form.AddMarkupContent(68, "<span class=\"text-muted text-white\">Yıl</span>\r\n                                        ");
                 form.OpenComponent<SfMaskedTextBox>(69);
-                form.AddComponentParameter(70, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, new Func<Task>(CheckYil)));
+                form.AddComponentParameter(70, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, CheckYil));
                 form.AddComponentParameter(71, "class", "text-center w-100");
                 form.AddComponentParameter(72, "Mask", "0000");
                 form.AddComponentParameter(73, "Value", Kart.SktYil);
@@ -151,7 +151,7 @@ namespace Gardanor.Mobile.Pages
                 form.AddAttribute(80, "class", "text-muted");
                 form.AddMarkupContent(81, "\r\n                                            CVV No\r\n                                            ");
                 form.OpenElement(82, "i");
-                form.AddAttribute(83, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(CvvAciklama)));
+                form.AddAttribute(83, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CvvAciklama));
                 form.AddAttribute(84, "class", "fa-solid fa-location-question text-center text-primary");
                 form.CloseElement();
                 form.CloseElement();
@@ -201,7 +201,7 @@ namespace Gardanor.Mobile.Pages
                 form.OpenElement(116, "div");
                 form.AddAttribute(117, "class", "col-3 text-end");
                 form.OpenElement(118, "button");
-                form.AddAttribute(119, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(OrderSubscriptionIptalEt)));
+                form.AddAttribute(119, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OrderSubscriptionIptalEt));
                 form.AddAttribute(120, "type", "button");
                 form.AddAttribute(121, "class", "btn btn-sm text-danger btn-outline-danger bg-white px-3");
                 form.AddMarkupContent(122, "<i class=\"fa-solid fa-trash-can-xmark\"></i>");
