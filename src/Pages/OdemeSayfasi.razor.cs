@@ -431,18 +431,18 @@ namespace Gardanor.Mobile.Pages
                     Request.user_basket = encodedUserBasket;
                 }
 
-                SyncMode_Response? data = null;
+                SyncMode_Response? paymentResult = null;
                 try
                 {
-                    data = await _PayTrService.MakePaymentWithDirectApi(Request);
+                    paymentResult = await _PayTrService.MakePaymentWithDirectApi(Request);
                 }
                 catch (Exception ex)
                 {
                     Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
                 }
-                if (data != null)
+                if (paymentResult != null)
                 {
-                    if (data.status == "failed")
+                    if (paymentResult.status == "failed")
                     {
                         _spinnerClass = "";
                         StateHasChanged();
@@ -451,7 +451,7 @@ namespace Gardanor.Mobile.Pages
                         await Swal.FireAsync(new SweetAlertOptions
                         {
                             Title = "Ödeme Başarısız !",
-                            Text = data.msg,
+                            Text = paymentResult.msg,
                             Icon = SweetAlertIcon.Error,
                             Toast = true,
                             ConfirmButtonColor = "#006633",
@@ -459,7 +459,7 @@ namespace Gardanor.Mobile.Pages
                         });
                         StateHasChanged();
                     }
-                    else if (data.status == "wait_callback")
+                    else if (paymentResult.status == "wait_callback")
                     {
                         _spinnerClass = "";
                         StateHasChanged();
@@ -476,7 +476,7 @@ namespace Gardanor.Mobile.Pages
                         });
                         StateHasChanged();
                     }
-                    else if (data.status == "success")
+                    else if (paymentResult.status == "success")
                     {
                         _spinnerClass = "";
                         StateHasChanged();
