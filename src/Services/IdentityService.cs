@@ -117,9 +117,9 @@ namespace Gardanor.Mobile.Services
                             var handler = new JwtSecurityTokenHandler();
                             var jsonToken = handler.ReadToken(tokenResult.Token);
                             var tokenS = jsonToken as JwtSecurityToken;
-                            string streamId = tokenS.Claims.FirstOrDefault(f => f.Type == "Id").Value;
+                            string userId = tokenS.Claims.FirstOrDefault(f => f.Type == "Id").Value;
                             string userName = tokenS.Claims.FirstOrDefault(f => f.Type == "name").Value;
-                            UserData userData = new UserData { RefreshToken = tokenResult.RefreshToken, UserName = userName, AccessToken = tokenResult.Token, Role = role, UserId = streamId };
+                            UserData userData = new UserData { RefreshToken = tokenResult.RefreshToken, UserName = userName, AccessToken = tokenResult.Token, Role = role, UserId = userId };
 
                             await Task.Run(() =>
                             {
