@@ -41,9 +41,8 @@ namespace Gardanor.Mobile.Services
             StringContent content = new StringContent(JsonConvert.SerializeObject(dto), Encoding.UTF8, "application/json");
             var response = await _client.PostAsync("https://api.platform.example/api/v1/identity/LoginStep1", content);
             var result = await response.Content.ReadAsStringAsync();
-            var sonuc = JsonConvert.DeserializeObject<AuthenticationResult>(result);
 
-            return sonuc;
+            return JsonConvert.DeserializeObject<AuthenticationResult>(result);
 
         }
         public async Task<AuthenticationResult> RegisterStep1(UserDto dto)
@@ -52,9 +51,8 @@ namespace Gardanor.Mobile.Services
             StringContent content = new StringContent(JsonConvert.SerializeObject(dto), Encoding.UTF8, "application/json");
             var response = await _client.PostAsync("https://api.platform.example/api/v1/identity/registerstep1", content);
             var result = await response.Content.ReadAsStringAsync();
-            var sonuc = JsonConvert.DeserializeObject<AuthenticationResult>(result);
 
-            return sonuc;
+            return JsonConvert.DeserializeObject<AuthenticationResult>(result);
         }
 
         public async Task<AuthenticationResult> RegisterLoginStep2(LoginDto dto)
@@ -108,8 +106,7 @@ namespace Gardanor.Mobile.Services
                     {
                         if (tokenResult.Error == AuthError106)
                         {
-                            var result = new AuthenticationResult { Success = true };
-                            return result;
+                            return new AuthenticationResult { Success = true };
                         }
                         else
                         {
@@ -132,8 +129,7 @@ namespace Gardanor.Mobile.Services
                                 await SecureStorage.Default.SetAsync("UserData", userDataStr);
                             });
                             SD.UserData = userData;
-                            var result = new AuthenticationResult { Success = true };
-                            return result;
+                            return new AuthenticationResult { Success = true };
                         }
 
                     }
@@ -144,8 +140,7 @@ namespace Gardanor.Mobile.Services
                             SecureStorage.Default.Remove("UserData");
                         });
 
-                        var errorResult = new AuthenticationResult { Success = false };
-                        return errorResult;
+                        return new AuthenticationResult { Success = false };
                     }
 
                 }
@@ -154,10 +149,7 @@ namespace Gardanor.Mobile.Services
             else
             {
                 Console.WriteLine(response.StatusCode.ToString());
-                var result = new AuthenticationResult { Success = false, Error = response.StatusCode.ToString() };
-
-
-                return result;
+                return new AuthenticationResult { Success = false, Error = response.StatusCode.ToString() };
             }
         }
     }
