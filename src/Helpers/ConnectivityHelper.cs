@@ -25,7 +25,6 @@ namespace Gardanor.Mobile.Helpers
             {
 
 
-                var ipAddress = string.Empty;
                 try {
                     using HttpClient client = new HttpClient();
 
@@ -35,7 +34,7 @@ namespace Gardanor.Mobile.Helpers
 
                     dynamic deserilizedObj = JsonConvert.DeserializeObject(strpIpResponse);
 
-                    return ipAddress = deserilizedObj?.origin;
+                    return deserilizedObj?.origin;
                 }
                 catch (Exception ex) {
 
