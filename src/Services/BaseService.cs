@@ -6,7 +6,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using static GardaNor.DAL.SD;
 
-namespace GardaNor.Mobile.Services
+namespace Gardanor.Mobile.Services
 {
     /// <summary>
     /// Sends an ApiRequest through an IHttpClientFactory client and reads the reply as T. The

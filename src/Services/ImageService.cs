@@ -1,7 +1,6 @@
 using GardaNor.DAL.Dto.Requests;
 using GardaNor.DAL.Models;
 using GardaNor.DAL;
-using GardaNor.Mobile.Services;
 using Gardanor.Mobile.Services.IServices;
 using System.Net.Http.Headers;
 

@@ -1,6 +1,5 @@
 using GardaNor.DAL.Dto.Requests;
 using GardaNor.DAL;
-using GardaNor.Mobile.Services;
 using Gardanor.Mobile.Services.IServices;
 
 namespace Gardanor.Mobile.Services

@@ -1,7 +1,6 @@
 using GardaNor.DAL.Dto.Requests;
 using GardaNor.DAL.Models;
 using static GardaNor.DAL.SD;
-using GardaNor.Mobile.Services;
 using Gardanor.Mobile.Services.IServices;
 using System;
 using System.Net.Http;

@@ -8,7 +8,7 @@
 // As on the phone, the app runs in Turkish (tr-TR).
 using System.Globalization;
 using GardaNor.DAL;
-using GardaNor.Mobile.Services;
+using Gardanor.Mobile.Services;
 using Microsoft.AspNetCore.Http.HttpResults;
 using Microsoft.Extensions.FileProviders;
 

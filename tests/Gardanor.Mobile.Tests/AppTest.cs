@@ -4,7 +4,7 @@ using CurrieTechnologies.Razor.SweetAlert2;
 using GardaNor.DAL;
 using GardaNor.DAL.Dto.Requests;
 using GardaNor.DAL.Models;
-using GardaNor.Mobile.Services;
+using Gardanor.Mobile.Services;
 using GardaNor.MauiHost;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
