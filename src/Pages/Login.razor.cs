@@ -216,19 +216,7 @@ namespace Gardanor.Mobile.Pages
                 if (res == null)
                 {
                     // Provide a simple info toast
-                    await Swal.FireAsync(new SweetAlertOptions
-                    {
-                        Title = "Hata !",
-                        Text = "Server Yanıt Vermiyor!",
-                        Icon = SweetAlertIcon.Info,
-                        Toast = true,
-                        ConfirmButtonColor = "#053828",
-                        ConfirmButtonText = "Tamam"
-                    });
-                    _spinnerClass = "";
-                    // Needed after each await because the callback re-renders once when the
-                    // handler returns, which for async void is before the awaited work finishes.
-                    StateHasChanged();
+                    await ShowServerNotResponding();
                     return;
                 }
                 if (res != null && res.Success)
@@ -256,17 +244,7 @@ namespace Gardanor.Mobile.Pages
                 // A request that fails (no network, timeout) is reported to App Center and told
                 // to the user as the server not answering, and the spinner is cleared.
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
-                await Swal.FireAsync(new SweetAlertOptions
-                {
-                    Title = "Hata !",
-                    Text = "Server Yanıt Vermiyor!",
-                    Icon = SweetAlertIcon.Info,
-                    Toast = true,
-                    ConfirmButtonColor = "#053828",
-                    ConfirmButtonText = "Tamam"
-                });
-                _spinnerClass = "";
-                StateHasChanged();
+                await ShowServerNotResponding();
             }
         }
         /// <summary>
@@ -305,18 +283,28 @@ namespace Gardanor.Mobile.Pages
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
-                await Swal.FireAsync(new SweetAlertOptions
-                {
-                    Title = "Hata !",
-                    Text = "Server Yanıt Vermiyor!",
-                    Icon = SweetAlertIcon.Info,
-                    Toast = true,
-                    ConfirmButtonColor = "#053828",
-                    ConfirmButtonText = "Tamam"
-                });
-                _spinnerClass = "";
-                StateHasChanged();
+                await ShowServerNotResponding();
             }
+        }
+
+        /// <summary>
+        /// Tells the user that the server did not answer and clears the button spinner. The render
+        /// is needed after each await because the callback re-renders once when the handler returns,
+        /// which for async void is before the awaited work finishes.
+        /// </summary>
+        private async Task ShowServerNotResponding()
+        {
+            await Swal.FireAsync(new SweetAlertOptions
+            {
+                Title = "Hata !",
+                Text = "Server Yanıt Vermiyor!",
+                Icon = SweetAlertIcon.Info,
+                Toast = true,
+                ConfirmButtonColor = "#053828",
+                ConfirmButtonText = "Tamam"
+            });
+            _spinnerClass = "";
+            StateHasChanged();
         }
     }
 

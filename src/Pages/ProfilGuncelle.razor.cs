@@ -924,17 +924,7 @@ namespace Gardanor.Mobile.Pages
                 }
                 else
                 {
-                    IsLoading = false;
-                    StateHasChanged();
-                    await Swal.FireAsync(new SweetAlertOptions
-                    {
-                        Title = "Hata !",
-                        Text = $"Profil Kaydedilemedi. !",
-                        Icon = SweetAlertIcon.Error,
-                        Toast = true,
-                        ConfirmButtonColor = "#006633",
-                        ConfirmButtonText = "Tamam"
-                    });
+                    await ShowProfileNotSaved();
 
                 }
             }
@@ -1005,17 +995,7 @@ namespace Gardanor.Mobile.Pages
                     else
                     {
                         // A refused or unanswered update keeps the user on the form.
-                        IsLoading = false;
-                        StateHasChanged();
-                        await Swal.FireAsync(new SweetAlertOptions
-                        {
-                            Title = "Hata !",
-                            Text = $"Profil Kaydedilemedi. !",
-                            Icon = SweetAlertIcon.Error,
-                            Toast = true,
-                            ConfirmButtonColor = "#006633",
-                            ConfirmButtonText = "Tamam"
-                        });
+                        await ShowProfileNotSaved();
                         return;
                     }
                     IsLoading = false;
@@ -1076,17 +1056,7 @@ namespace Gardanor.Mobile.Pages
                 {
                     Cari.IsProfilCari = false;
                     isChecked = Cari.IsCariHizmetAktif = hizmetAktif;
-                    IsLoading = false;
-                    StateHasChanged();
-                    await Swal.FireAsync(new SweetAlertOptions
-                    {
-                        Title = "Hata !",
-                        Text = $"Profil Kaydedilemedi. !",
-                        Icon = SweetAlertIcon.Error,
-                        Toast = true,
-                        ConfirmButtonColor = "#006633",
-                        ConfirmButtonText = "Tamam"
-                    });
+                    await ShowProfileNotSaved();
                 }
                 IsLoading = false;
                 StateHasChanged();
@@ -1128,6 +1098,24 @@ namespace Gardanor.Mobile.Pages
                 Mahalleler = JsonConvert.DeserializeObject<List<string>>(Convert.ToString(mahalleResp.Result));
                 EnableMahalle = true;
             }
+        }
+
+        /// <summary>
+        /// Clears the overlay, then tells the user that the profile was not saved.
+        /// </summary>
+        private async Task ShowProfileNotSaved()
+        {
+            IsLoading = false;
+            StateHasChanged();
+            await Swal.FireAsync(new SweetAlertOptions
+            {
+                Title = "Hata !",
+                Text = $"Profil Kaydedilemedi. !",
+                Icon = SweetAlertIcon.Error,
+                Toast = true,
+                ConfirmButtonColor = "#006633",
+                ConfirmButtonText = "Tamam"
+            });
         }
     }
 }

@@ -468,17 +468,7 @@ namespace Gardanor.Mobile.Pages
                 // Every failure in this method ends here. It is reported to App Center and told
                 // to the user as the server not answering, and the spinner is cleared.
                 Crashes.TrackError(ex);
-                await Swal.FireAsync(new SweetAlertOptions
-                {
-                    Title = "Hata !",
-                    Text = "Server Yanıt Vermiyor!",
-                    Icon = SweetAlertIcon.Error,
-                    Toast = true,
-                    ConfirmButtonColor = "#053828",
-                    ConfirmButtonText = "Tamam"
-                });
-                _spinnerClass = "";
-                this.StateHasChanged();
+                await ShowServerNotResponding();
             }
         }
 
@@ -524,21 +514,29 @@ namespace Gardanor.Mobile.Pages
                 // Exceptions from the service call are tracked and told to the user as in
                 // SendRegister, and the spinner is cleared.
                 Crashes.TrackError(ex);
-                await Swal.FireAsync(new SweetAlertOptions
-                {
-                    Title = "Hata !",
-                    Text = "Server Yanıt Vermiyor!",
-                    Icon = SweetAlertIcon.Error,
-                    Toast = true,
-                    ConfirmButtonColor = "#053828",
-                    ConfirmButtonText = "Tamam"
-                });
-                _spinnerClass = "";
-                this.StateHasChanged();
+                await ShowServerNotResponding();
             }
 
         }
 
+
+        /// <summary>
+        /// Tells the user that the server did not answer and clears the button spinner.
+        /// </summary>
+        private async Task ShowServerNotResponding()
+        {
+            await Swal.FireAsync(new SweetAlertOptions
+            {
+                Title = "Hata !",
+                Text = "Server Yanıt Vermiyor!",
+                Icon = SweetAlertIcon.Error,
+                Toast = true,
+                ConfirmButtonColor = "#053828",
+                ConfirmButtonText = "Tamam"
+            });
+            _spinnerClass = "";
+            this.StateHasChanged();
+        }
     }
 
 }

@@ -186,36 +186,14 @@ namespace Gardanor.Mobile.Shared
                     }
                     else
                     {
-                        await Swal.FireAsync(new SweetAlertOptions
-                        {
-                            Title = "Bilgi",
-                            Text = "Fotoğraf Yüklenemedi ",
-                            Icon = SweetAlertIcon.Error,
-                            Toast = true,
-                            ConfirmButtonColor = "#053828",
-                            ConfirmButtonText = "Tamam",
-                        });
-
-                        IsLoading = false;
-                        StateHasChanged();
+                        await ShowUploadFailed();
 
                     }
 
                 }
                 else
                 {
-                    await Swal.FireAsync(new SweetAlertOptions
-                    {
-                        Title = "Bilgi",
-                        Text = "Fotoğraf Yüklenemedi ",
-                        Icon = SweetAlertIcon.Error,
-                        Toast = true,
-                        ConfirmButtonColor = "#053828",
-                        ConfirmButtonText = "Tamam",
-                    });
-
-                    IsLoading = false;
-                    StateHasChanged();
+                    await ShowUploadFailed();
                 }
                 }
               
@@ -377,5 +355,24 @@ namespace Gardanor.Mobile.Shared
 
 
 
+
+        /// <summary>
+        /// Tells the user that the photo was not uploaded, then clears the overlay.
+        /// </summary>
+        private async Task ShowUploadFailed()
+        {
+            await Swal.FireAsync(new SweetAlertOptions
+            {
+                Title = "Bilgi",
+                Text = "Fotoğraf Yüklenemedi ",
+                Icon = SweetAlertIcon.Error,
+                Toast = true,
+                ConfirmButtonColor = "#053828",
+                ConfirmButtonText = "Tamam",
+            });
+
+            IsLoading = false;
+            StateHasChanged();
+        }
     }
 }
